@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using ASM970.Lib.RegistryAccess;
+
+namespace ASC970ServerInfo
+{
+    /// <summary>The ASC970 servers offered at sign-in (registry Server\ServerList and Server\Login Server).</summary>
+    public class ClsAsc970ServerList
+    {
+        private const string Key = "SOFTWARE\\Lorvolin\\ASM970\\Server";
+
+        /// <summary>ServerList in its order, then the last used server when it is not listed.</summary>
+        public List<string> Servers { get; private set; }
+        /// <summary>The server of the last sign-in, "" when none.</summary>
+        public string LastServer { get; private set; }
+
+        public ClsAsc970ServerList()
+        {
+            ClsRegAccess reg = new ClsRegAccess();
+            Servers = new List<string>();
+            foreach (string s in reg.getRegString(Key, "ServerList", "").Split(','))
+            {
+                if (s.Trim().Length > 0 && !Servers.Contains(s.Trim()))
+                {
+                    Servers.Add(s.Trim());
+                }
+            }
+            LastServer = reg.getRegString(Key, "Login Server", "").Trim();
+            if (LastServer.Length > 0 && !Servers.Contains(LastServer))
+            {
+                Servers.Add(LastServer);
+            }
+        }
+    }
+}

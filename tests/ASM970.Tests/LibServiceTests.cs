@@ -1,0 +1,123 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ASM970.Lib.Common;
+using ASM970.Lib.EventAPI.Client.Live;
+using ASM970.Lib.Logic.FaceMatching;
+using ASM970.Lib.OperationLog;
+using ClsPostgreSQLAcc;
+using Xunit;
+
+namespace ASM970.Tests
+{
+    public class clsCtrlOpeLogTests
+    {
+        [Fact]
+        public void MonitorSelectWritesOneCsvLineAndNdParameterQuotesTheLogin()
+        {
+            clsCtrlOpeLog.Init("7", "Operator 7", "2", "Controller 2", "3");
+            clsCtrlOpeLog.MonSep.MonPanel.Write(clsCtrlOpeLog.MonSep.MonPanel.OpeType.OutMonitorSelect, false, 4);
+
+            string file = Path.Combine(clsCtrlOpeLog.GetOpeLogFolderPath(), "OPE_" + DateTime.Now.ToString("yyyyMMdd") + ".csv");
+            string[] f = File.ReadAllLines(file).Last().Split(',');
+            Assert.Equal(DateTime.Now.ToString("yyyy'/'MM'/'dd"), f[0]);
+            Assert.Equal(new[] { "7", "Operator 7", "2", "Controller 2", "3", "MonPanel", "OutMonitorSelect", "0", "4" }, f.Skip(2));
+            Assert.Equal("\"7:::Operator 7:::2:::Controller 2:::3\"", clsCtrlOpeLog.GetNDConvProcParam());
+        }
+    }
+
+    public class ClsLiveEventClientTests
+    {
+        [Fact]
+        public void RaisesEachNewIdOnceAndOldOnesNever()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<R><E Id=\"1\"/><E Id=\"2\"/></R>");
+            var ids = new List<string>();
+            var client = new ClsLiveEventClient(new Uri(file).AbsoluteUri, 1);
+            client.onEvent += e => { lock (ids) ids.Add((string)e.Attribute("Id")); };
+            client.Start();
+            for (int i = 0; i < 100 && ids.Count < 2; i++)
+            {
+                Thread.Sleep(100);
+            }
+            File.WriteAllText(file, "<R><E Id=\"1\"/><E Id=\"3\"/><E Id=\"2\"/></R>");
+            Thread.Sleep(2500);
+            client.Stop();
+            File.Delete(file);
+            Assert.Equal(new[] { "1", "2", "3" }, ids);
+        }
+    }
+
+    public class PostgreSQLAccTests
+    {
+        static readonly string Db = Environment.GetEnvironmentVariable("ASM970_DB")
+            ?? "Host=127.0.0.1;Port=5432;Username=asm970;Password=asm970;Database=dvr";
+        static readonly DateTime From = new DateTime(2026, 12, 1, 10, 0, 0), To = From.AddHours(2);
+
+        static Tuple<int, ArrayList, int, string> Fetch(PostgreSQLAcc acc, bool alarms, int camId)
+        {
+            var done = new TaskCompletionSource<Tuple<int, ArrayList, int, string>>();
+            DataReturnHandler h = (result, ret, mode, host) => done.TrySetResult(Tuple.Create(result, ret, mode, host));
+            if (alarms)
+            {
+                acc.onAlmDataReturn += h;
+                acc.GetAlarmData(camId, From, To, 1);
+            }
+            else
+            {
+                acc.onRecordDataReturn += h;
+                acc.GetRecordData(camId, From, To, 1);
+            }
+            Assert.True(done.Task.Wait(30000));
+            return done.Task.Result;
+        }
+
+        [Fact]
+        public void ReturnsTheRowsOfOneCameraWithinTheRange()
+        {
+            var acc = new PostgreSQLAcc(Db);
+            var a = Fetch(acc, true, 100001);
+            Assert.Equal(1, a.Item1);
+            var alarm = (AlarmSt)a.Item2[0];
+            Assert.Equal(new[] { 2, 100001 }, new[] { alarm.AlarmID, alarm.CameraID });
+            Assert.Equal(new DateTime(2026, 12, 1, 10, 5, 0), alarm.Time);
+            Assert.Equal(1, a.Item3);
+            Assert.Contains("Host=" + a.Item4, Db);
+
+            var r = Fetch(acc, false, 100001);
+            Assert.Equal(1, r.Item1);
+            Assert.Equal(new DateTime(2026, 12, 1, 8, 0, 0), ((RecordSt)r.Item2[0]).Start);
+
+            Assert.Equal(2, Fetch(acc, true, 0).Item1);
+        }
+
+        [Fact]
+        public void ReportsMinusOneWhenTheDatabaseCannotBeReached()
+        {
+            var acc = new PostgreSQLAcc("Host=127.0.0.1;Port=1;Username=x;Password=x;Database=x");
+            Assert.Equal(-1, Fetch(acc, false, 0).Item1);
+        }
+    }
+
+    public class ClsFaceServerTests
+    {
+        [Fact]
+        public void SearchReadsTheFacesTheServerAnswers()
+        {
+            using (var server = new StubServer())
+            {
+                var faces = new ClsFaceServer("http://" + server.Address + "/face/").Search(new byte[] { 1, 2, 3 }, 0);
+                Assert.Equal(new[] { "Taro Yamada", "Hanako Sato", "Jiro Suzuki" }, faces.Select(f => f.Name));
+                var first = faces[0];
+                Assert.Equal(90, first.Similarity);
+                Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0), first.Time);
+                Assert.Equal("http://127.0.0.1:8970/face/r1.jpg", first.registeredFaceUri);
+            }
+        }
+    }
+}
