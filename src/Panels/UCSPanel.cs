@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using ASM970.Lib.OperationLog;
+using ClsPostgreSQLAcc;
+using ASM970.control.GUI.ARPanel;
+using ASM970.control.GUI.ORPanel;
+using ASM970.control.GUI.SRPanel;
+
+namespace ASM970.control.GUI.SPanel
+{
+    // Search conditions; the search runs on a worker and its rows go to the matching result panel.
+    public class UCSPanel : UserControl
+    {
+        private const string Pattern = "yyyy/MM/dd HH:mm:ss";
+        private readonly RadioButton m_alarm = new RadioButton { Content = "Alarm log", IsChecked = true };
+        private readonly RadioButton m_ope = new RadioButton { Content = "Operation log" };
+        private readonly RadioButton m_rec = new RadioButton { Content = "Recordings" };
+        private readonly TextBox m_from = new TextBox { Text = DateTime.Now.AddDays(-1).ToString(Pattern) };
+        private readonly TextBox m_to = new TextBox { Text = DateTime.Now.ToString(Pattern) };
+        private readonly TextBox m_cam = new TextBox { Text = "0" };
+        private PostgreSQLAcc m_db;
+        private UCARPanel m_ar;
+        private UCORPanel m_or;
+        private UCSRPanel m_sr;
+        private volatile bool m_searching;
+
+        public UCSPanel()
+        {
+            Button search = new Button { Content = "Search", Margin = new Thickness(0, 4, 0, 0) };
+            search.Click += (s, e) => Search();
+            StackPanel p = new StackPanel { Width = 200, Margin = new Thickness(4) };
+            foreach (UIElement el in new UIElement[] { m_alarm, m_ope, m_rec, new Label { Content = "From" }, m_from,
+                new Label { Content = "To" }, m_to, new Label { Content = "Camera (0 = all)" }, m_cam, search })
+            {
+                p.Children.Add(el);
+            }
+            Content = p;
+        }
+
+        public bool IsNowSearching
+        {
+            get { return m_searching; }
+        }
+
+        public bool isAlarmlog
+        {
+            get { return m_alarm.IsChecked == true; }
+        }
+
+        public bool isOpelog
+        {
+            get { return m_ope.IsChecked == true; }
+        }
+
+        public void Setup(string dbConnection, UCARPanel ar, UCORPanel or, UCSRPanel sr)
+        {
+            m_ar = ar;
+            m_or = or;
+            m_sr = sr;
+            m_db = new PostgreSQLAcc(dbConnection);
+            m_db.onAlmDataReturn += (result, ret, mode, host) => Done(m_ar.SetResult, ret);
+            m_db.onRecordDataReturn += (result, ret, mode, host) => Done(m_sr.SetResult, ret);
+        }
+
+        private void Search()
+        {
+            DateTime from, to;
+            int cam;
+            if (m_searching || m_db == null || !DateTime.TryParse(m_from.Text, out from) || !DateTime.TryParse(m_to.Text, out to)
+                || !int.TryParse(m_cam.Text, out cam))
+            {
+                return;
+            }
+            m_searching = true;
+            if (isAlarmlog)
+            {
+                m_db.GetAlarmData(cam, from, to, 0);
+            }
+            else if (isOpelog)
+            {
+                ThreadPool.QueueUserWorkItem(_ => Done(m_or.SetResult, ReadOpeLog(from, to)));
+            }
+            else
+            {
+                m_db.GetRecordData(cam, from, to, 0);
+            }
+        }
+
+        // Lines of the op-log files OPE_yyyyMMdd.csv whose date and time fall within from..to.
+        private static ArrayList ReadOpeLog(DateTime from, DateTime to)
+        {
+            ArrayList ret = new ArrayList();
+            for (DateTime day = from.Date; day <= to.Date; day = day.AddDays(1))
+            {
+                string file = Path.Combine(clsCtrlOpeLog.GetOpeLogFolderPath(), "OPE_" + day.ToString("yyyyMMdd") + ".csv");
+                try
+                {
+                    using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.UTF8))
+                    {
+                        string line;
+                        while ((line = r.ReadLine()) != null)
+                        {
+                            string[] f = line.Split(',');
+                            DateTime t;
+                            if (f.Length > 1 && DateTime.TryParseExact(f[0] + " " + f[1], Pattern, CultureInfo.InvariantCulture, DateTimeStyles.None, out t)
+                                && t >= from && t <= to)
+                            {
+                                ret.Add(line);
+                            }
+                        }
+                    }
+                }
+                catch (IOException)
+                {
+                    // No log that day, or unreadable: skipped.
+                }
+            }
+            return ret;
+        }
+
+        private void Done(Action<ArrayList> show, ArrayList ret)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                show(ret);
+                m_searching = false;
+            }));
+        }
+    }
+}
