@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using ASM970.Lib.XML;
+using ASM970.control.GUI.FMPanel.FaceMatching.Pages;
+using ASM970.control.GUI.FMPanel.FaceMatching.UserControls;
+
+namespace ASM970.control.GUI.FMPanel.FaceMatching
+{
+    // What Window1 calls on the face matching view, embedded or in its own window.
+    public interface IFaceMatchingForm : IDisposable
+    {
+        event VideoControlEventHandler VideoControl;
+        event EventHandler<UCFaceMatchingBase.AlarmNoticeEventArgs> FaceMatchingAlarmEvent;
+        event EventHandler onMsgDisplay;
+        event EventHandler onOpeLogWrite;
+        bool ConfirmAlmDel { get; set; }
+        bool IsAlarmDeletePerfectry { set; }
+        bool AlarmAutoChange { get; set; }
+        bool SimilarityVisibled { set; }
+        bool ReportPageVisibled { set; }
+        int StartPage { set; }
+        bool GetLatestAlarm { set; }
+        bool IsSearchTheadStarting { get; }
+        double MinWidth { get; }
+        double MinHeight { get; }
+        XMLServerInfo XMLSververInfo { set; }
+        void Close();
+        void Show(bool isNormal, int mainWidth);
+        void ShowByAlarm(bool isNormal, int mainWidth);
+        void ShowByAlarmListClick(bool isNormal, int mainWidth);
+        void SetCulture(int language);
+        void SetDayFormat(int dayFormat, int timeFormat);
+        void SetupDataFromXML();
+        void SetFaceData(Dictionary<string, int> data);
+        bool GetDispData(out int top, out int left, out int width, out int height, out int maximize);
+        void SetDispData(int top, int left, int width, int height, int maximize);
+        void ThisFaceTo1Click(object sender, TimelineIconContextMenuEventArgs e);
+        void ThisFaceTo2Click(object sender, TimelineIconContextMenuEventArgs e);
+        void SetKnowWhoImage(BitmapImage image, int opeNo);
+    }
+
+    // The face matching view in a window of its own; members go to the hosted control.
+    public class FMWindow : Window, IFaceMatchingForm
+    {
+        private UCFaceMatchingBase m_c;
+        private bool m_disposed;
+
+        public FMWindow(UCFaceMatchingBase content)
+        {
+            m_c = content;
+            Content = content;
+            Title = "Face matching";
+            MinWidth = 640;
+            MinHeight = 480;
+            Left = Top = 100;
+            Width = 800;
+            Height = 600;
+        }
+
+        public event VideoControlEventHandler VideoControl { add => m_c.VideoControl += value; remove => m_c.VideoControl -= value; }
+        public event EventHandler<UCFaceMatchingBase.AlarmNoticeEventArgs> FaceMatchingAlarmEvent { add => m_c.FaceMatchingAlarmEvent += value; remove => m_c.FaceMatchingAlarmEvent -= value; }
+        public event EventHandler onMsgDisplay { add => m_c.onMsgDisplay += value; remove => m_c.onMsgDisplay -= value; }
+        public event EventHandler onOpeLogWrite { add => m_c.onOpeLogWrite += value; remove => m_c.onOpeLogWrite -= value; }
+
+        public bool ConfirmAlmDel { get => m_c.ConfirmAlmDel; set => m_c.ConfirmAlmDel = value; }
+        public bool IsAlarmDeletePerfectry { set => m_c.IsAlarmDeletePerfectry = value; }
+        public bool AlarmAutoChange { get => m_c.AlarmAutoChange; set => m_c.AlarmAutoChange = value; }
+        public bool SimilarityVisibled { set => m_c.SimilarityVisibled = value; }
+        public bool ReportPageVisibled { set => m_c.ReportPageVisibled = value; }
+        public int StartPage { set => m_c.StartPage = value; }
+        public bool GetLatestAlarm { set => m_c.GetLatestAlarm = value; }
+        public bool IsSearchTheadStarting => m_c.IsSearchTheadStarting;
+        public XMLServerInfo XMLSververInfo { set => m_c.XMLSververInfo = value; }
+
+        public void Show(bool n, int w) { m_c.Show(n, w); Front(); }
+        public void ShowByAlarm(bool n, int w) { m_c.ShowByAlarm(n, w); Front(); }
+        public void ShowByAlarmListClick(bool n, int w) { m_c.ShowByAlarmListClick(n, w); Front(); }
+
+        private void Front()
+        {
+            base.Show();
+            Activate();
+        }
+
+        public void SetCulture(int l) => m_c.SetCulture(l);
+        public void SetDayFormat(int d, int t) => m_c.SetDayFormat(d, t);
+        public void SetupDataFromXML() => m_c.SetupDataFromXML();
+        public void SetFaceData(Dictionary<string, int> d) => m_c.SetFaceData(d);
+        public void ThisFaceTo1Click(object s, TimelineIconContextMenuEventArgs e) => m_c.ThisFaceTo1Click(s, e);
+        public void ThisFaceTo2Click(object s, TimelineIconContextMenuEventArgs e) => m_c.ThisFaceTo2Click(s, e);
+        public void SetKnowWhoImage(BitmapImage i, int opeNo) => m_c.SetKnowWhoImage(i, opeNo);
+
+        public bool GetDispData(out int top, out int left, out int width, out int height, out int maximize)
+        {
+            top = (int)Top;
+            left = (int)Left;
+            width = (int)Width;
+            height = (int)Height;
+            maximize = WindowState == WindowState.Maximized ? 1 : 0;
+            return true;
+        }
+
+        public void SetDispData(int top, int left, int width, int height, int maximize)
+        {
+            Top = top;
+            Left = left;
+            Width = width;
+            Height = height;
+            WindowState = maximize == 1 ? WindowState.Maximized : WindowState.Normal;
+        }
+
+        // Close only hides the window until Dispose.
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            if (!m_disposed)
+            {
+                e.Cancel = true;
+                Hide();
+            }
+            base.OnClosing(e);
+        }
+
+        public void Dispose()
+        {
+            m_disposed = true;
+            m_c.Dispose();
+            Content = null;
+        }
+    }
+}
