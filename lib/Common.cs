@@ -1,12 +1,5 @@
 using System;
 
-// Namespaces that the program imports but whose members it does not use.
-namespace ASM970.Lib.Resource { }
-namespace ASM970.Lib.ipropsapi { }
-namespace ASM970.Lib.Logic.Common { }
-namespace ASM970.Lib.SoundControl { }
-namespace ASM970.Lib.FireReport { }
-
 namespace ASM970.Lib.WriteLog
 {
     public enum LogLevel { ERROR, DEBUG, VERBOSE }

@@ -43,6 +43,9 @@ using ASM970.control.GUI.FMPanel.FaceMatching;
 using System.Diagnostics;
 using ASM970.Lib.FileTransport;
 using ASM970.Lib.ClientSvrCtrl;
+using ASM970.Lib.AlarmSetting;
+using ASM970.control.GUI.FMPanel.FaceMatching.UserControls;
+using ClsPostgreSQLAcc;
 
 namespace ASM970.control.GUI.MainWindow
 {
@@ -52,6 +55,194 @@ namespace ASM970.control.GUI.MainWindow
     public partial class Window1 : Window
     {
         #region コンストラクタ
+
+        private ClsOutputLog OutputLog = new ClsOutputLog();
+        private ICOSX850Disp m_mpu = new COSX850Class();
+        private XMLServerInfo m_XMLs;
+        private ASM970SysData m_ASM970SysData = new ASM970SysData();
+        private AlarmAssist Alm = new AlarmAssist();
+        private PostgreSQLAcc m_PostgreAcc = new PostgreSQLAcc(string.Empty);
+        private SelectPlayData lSelPly = new SelectPlayData();
+        private LoginWindow linw;
+        private SetupWindow stWindow;
+        private IFaceMatchingForm m_frmFm;
+        private FacePopupWindow uc_FacePopupCtrl;
+        private UCRegistFaceImage m_frmRfi;
+        private ClsClient[] cc;
+        private DispatcherTimer controlUITimer = new DispatcherTimer();
+        private System.ComponentModel.BackgroundWorker HealthCheckThread = new System.ComponentModel.BackgroundWorker();
+        private System.ComponentModel.BackgroundWorker ASC970CheckThread = new System.ComponentModel.BackgroundWorker();
+
+        private const string STR_ASM970MONITOR = "ASM970Monitor.exe";
+        private const string StartUpFilePrefix = "ASM970_";
+        private const string StartUpFileExtension = ".vbs";
+        private readonly string strEngHelpFileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help", "ASM970_ENG.chm");
+        private readonly string strCHHelpFileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help", "ASM970_CH.chm");
+
+        private int UserID;
+        private int PassWD;
+        private bool mBlnAutoLogon;
+        private bool mExcutedAutoLogon;
+        private bool fExecloginOnBackground;
+        private bool isMap;
+        private volatile bool _fConnectMPU;
+        private volatile bool flgErrorState;
+        private int _hlsIntValINI;
+        private bool flgStartMonSelect;
+        private bool IsOpenSPanel;
+        private bool m_blnFaceWindow;
+        private string[] ClientMonPortNo;
+        private int StartMonitorCount;
+        private int lMon;
+        private string LocalIPAddress;
+        private string RemoteIPAddress;
+        private string m_model = string.Empty;
+        private string m_externalAppPath = string.Empty;
+        private int dst_Select;
+        private Int16[] homeMonitorID;
+        private int m_DownloadOccer = (int)DOWNLOAD.NOTOCCER;
+        private int m_DVRSelectFor;
+        private short S_UnitID;
+        private VIEWMODE m_viewMode = VIEWMODE.CONTROLLER;
+
+        private int CCNumber { get { return m_ASM970SysData.Monitor; } }
+        private bool isCamMapLink { get { return Mpanel.IsCamMapLink; } }
+        private AlarmSettingData m_AlmSetData { get { return Alm.SettingData; } }
+
+        /// <summary>
+        /// 自動ログイン設定 (Server\Auto Login が 1)
+        /// </summary>
+        private bool GetAutoLogon
+        {
+            get { return new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "Auto Login", 0, 0, 1) == 1; }
+        }
+
+        public Window1()
+        {
+            InitializeComponent();
+            this.OutputLog.OutputLog("[CALL]Window1", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            m_mpu.CameraChange += new CameraChangeHandler(m_mpu_CameraChange);
+            m_mpu.AlarmOccur += new AlarmOccurHandler(m_mpu_AlarmOccur);
+            IPanelSetup();
+            falm.VideoControl += new EventHandler<control.GUI.FRPanel.VideoControlEventArgs>(falm_VideoControl);
+            m_PostgreAcc.onAlmDataReturn += new DataReturnHandler(m_PostgreAcc_onAlmDataReturn);
+            m_PostgreAcc.onRecordDataReturn += new DataReturnHandler(m_PostgreAcc_onRecordDataReturn);
+            Ppanel.onTLGetTime += new TLGetTimeHandler(Ppanel_onTLGetTime);
+            controlUITimer.Interval = TimeSpan.FromSeconds(1);
+            controlUITimer.Tick += new EventHandler(controlUITimer_Tick);
+            HealthCheckThread.DoWork += new System.ComponentModel.DoWorkEventHandler(HealthCheckThread_DoWork);
+            ASC970CheckThread.DoWork += new System.ComponentModel.DoWorkEventHandler(ASC970CheckThread_DoWork);
+            LoginCall();
+        }
+
+        /// <summary>
+        /// 終了処理
+        /// </summary>
+        public void Dispose()
+        {
+            this.OutputLog.OutputLog("[CALL]Dispose", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            _fConnectMPU = false;
+            controlUITimer.Stop();
+            FR_StopAndHide();
+            FM_StopAndHide();
+        }
+
+        private void XMLServerSetup()
+        {
+            RemoteIPAddress = linw.SelectedAsc970ServerList;
+            m_XMLs = new XMLServerInfo(RemoteIPAddress, m_mpu.IPLocalAddress, UserID, PassWD);
+        }
+
+        private void GetRegData()
+        {
+            ClsRegAccess r = new ClsRegAccess();
+            string key = "SOFTWARE\\Lorvolin\\ASM970\\System";
+            m_ASM970SysData.Monitor = r.getRegData(key, "Monitor", 0, 0, 4);
+            m_ASM970SysData.Language = r.getRegData(key, "Language", 0, 0, 1);
+            m_ASM970SysData.DayFormat = r.getRegData(key, "DayFormat", 0, 0, 2);
+            m_ASM970SysData.TimeFormat = r.getRegData(key, "TimeFormat", 0, 0, 1);
+            m_ASM970SysData.Download = r.getRegData(key, "Download", 0, 0, 60);
+            m_ASM970SysData.FtpInterval = r.getRegData(key, "FtpInterval", 0, 0, 1440);
+            m_model = r.getRegString(key, "Model", string.Empty);
+            m_blnFaceWindow = r.getRegData("SOFTWARE\\Lorvolin\\ASM970\\FaceMatching", "FaceWindow", 0, 0, 1) == 1;
+        }
+
+        /// <summary>
+        /// モニタープロセスとの通信用チャネル
+        /// </summary>
+        private void cs_Setup()
+        {
+            cc = new ClsClient[CCNumber];
+            if (System.Runtime.Remoting.Channels.ChannelServices.GetChannel("ipc client") == null)
+            {
+                System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(new System.Runtime.Remoting.Channels.Ipc.IpcClientChannel(), false);
+            }
+        }
+
+        private void opeSetIPAReg()
+        {
+            ClsRegAccess r = new ClsRegAccess();
+            r.setRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "MainIPA", m_XMLs.MainIPA);
+            r.setRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "BackUpIPA", m_XMLs.BackUpIPA);
+        }
+
+        private void Cu950Setup()
+        {
+            ClsRegAccess r = new ClsRegAccess();
+            if (r.getRegData("SOFTWARE\\Lorvolin\\ASM970\\CU950", "Use", 0, 0, 1) == 1)
+            {
+                m_mpu.CU950Setup((short)r.getRegData("SOFTWARE\\Lorvolin\\ASM970\\CU950", "Port", 1, 1, 255));
+            }
+        }
+
+        private void MapPanelXMLSetup()
+        {
+            Mpanel.SetupMap(m_XMLs.Map);
+        }
+
+        private void LeftPanelSetup()
+        {
+            Lpanel.SetInfo(m_XMLs.OperatorName, m_XMLs.ControllerName);
+        }
+
+        private void RightPanelSetup()
+        {
+            // The alarm list fills itself from the MPU's AlarmOccur; AlarmCheck asks for the
+            // alarms already active.
+        }
+
+        private void PBPanelNormalSetup()
+        {
+            m_PostgreAcc.ConnectionString = m_XMLs.DBConnection;
+            Ppanel.opeTLClock(true);
+        }
+
+        private void SetupWindowSetup()
+        {
+            if (stWindow == null)
+            {
+                stWindow = new SetupWindow();
+                stWindow.onSetupEnd += (s, e) => FM_SetRegData(true);
+            }
+        }
+
+        private void SPanelSetup()
+        {
+            Spanel.Setup(m_XMLs.DBConnection, ARpanel, ORpanel, SRpanel);
+        }
+
+        private void SRPanelSetup()
+        {
+            SRpanel.VisibleChangeResultWindow(false);
+            ARpanel.VisibleChangeResultWindow(false);
+            ORpanel.VisibleChangeResultWindow(false);
+        }
+
+        private void setupExternalApplication()
+        {
+            m_externalAppPath = new ClsRegAccess().getRegString("SOFTWARE\\Lorvolin\\ASM970\\ExternalApp", "Path", string.Empty);
+        }
+
 
         #region ログイン
         /// <summary>
@@ -1005,6 +1196,246 @@ namespace ASM970.control.GUI.MainWindow
 
             opePBShow();
         }
+        #region MPUイベント
+        void m_mpu_CameraChange(short unitId, int cameraId)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_mpu_CameraChange [UnitID:" + unitId.ToString() + "][CameraID:" + cameraId.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            S_UnitID = unitId;
+            m_Ipanel.SetCameraNumber(unitId * 100000 + cameraId);
+            ps.SetCamera(unitId, cameraId);
+            // A playback that waited for its camera switch starts now.
+            if (m_DVRSelectFor == 2)
+            {
+                m_DVRSelectFor = 0;
+                playGotoDate();
+            }
+        }
+
+        void m_mpu_AlarmOccur(int AlarmID, int AlarmSrcID, int SrcType, int SrcDevType, int CameraID)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_mpu_AlarmOccur [AlarmID:" + AlarmID.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            Rpanel.AddAlarm(new AlarmSt { AlarmID = AlarmID, AlarmSrcID = AlarmSrcID, srcType = SrcType, srcDevType = SrcDevType, CameraID = CameraID, Time = DateTime.Now });
+        }
+        #endregion MPUイベント
+
+        #region 画面制御
+        /// <summary>
+        /// 表示形態の変更 (0:CONTROLLER_PLAYBACK 1:CONTROLLER 2:CONTROLLER_MAP 3:PLAYBACK 4:SEARCH 6:PARTS)
+        /// </summary>
+        private void ShowCTMode(int mode)
+        {
+            this.OutputLog.OutputLog("[CALL]ShowCTMode [" + mode.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            switch (mode)
+            {
+                case 0: m_viewMode = VIEWMODE.CONTROLLER_PLAYBACK; break;
+                case 1: m_viewMode = VIEWMODE.CONTROLLER; break;
+                case 2: m_viewMode = VIEWMODE.CONTROLLER_MAP; break;
+                case 3: m_viewMode = VIEWMODE.PLAYBACK; break;
+                case 4: m_viewMode = (m_viewMode == VIEWMODE.CONTROLLER) ? VIEWMODE.CONTROLLER_SEARCH_MAP : VIEWMODE.SEARCH_MAP; break;
+                case 6: m_viewMode = VIEWMODE.PARTS; break;
+                default: return;
+            }
+            bool search = (m_viewMode == VIEWMODE.SEARCH_MAP) || (m_viewMode == VIEWMODE.CONTROLLER_SEARCH_MAP);
+            bool parts = (m_viewMode == VIEWMODE.PARTS);
+            if (!parts)
+            {
+                // The panel that is not shown full size is marked compact.
+                Cpanel.IsCompactStyle = (m_viewMode != VIEWMODE.CONTROLLER) && (m_viewMode != VIEWMODE.CONTROLLER_MAP);
+                Ppanel.IsCompactStyle = (m_viewMode != VIEWMODE.PLAYBACK);
+            }
+            Cpanel.Visibility = ToVisibility(!parts && m_viewMode != VIEWMODE.PLAYBACK && m_viewMode != VIEWMODE.SEARCH_MAP);
+            Ppanel.Visibility = ToVisibility(m_viewMode == VIEWMODE.PLAYBACK || m_viewMode == VIEWMODE.CONTROLLER_PLAYBACK || m_viewMode == VIEWMODE.SEARCH_MAP);
+            Spanel.Visibility = ToVisibility(search);
+            Mpanel.Visibility = ToVisibility(search || m_viewMode == VIEWMODE.CONTROLLER_MAP);
+            Grid_Parts.Visibility = ToVisibility(parts);
+            if (!search)
+            {
+                SRPanelSetup();
+            }
+        }
+
+        private static Visibility ToVisibility(bool visible)
+        {
+            return visible ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private int getUnderPanelOpenMode()
+        {
+            return (int)m_viewMode;
+        }
+
+        private void ChangeFullScreen()
+        {
+            if (this.WindowStyle == WindowStyle.None)
+            {
+                this.WindowStyle = WindowStyle.SingleBorderWindow;
+                this.WindowState = WindowState.Normal;
+            }
+            else
+            {
+                this.WindowStyle = WindowStyle.None;
+                this.WindowState = WindowState.Maximized;
+            }
+        }
+
+        private void MsgDisplay(string msg)
+        {
+            MsgPanel.MessageDisplay(msg);
+        }
+
+        private void ShowDialogMSG(iconSelect icon, string caption, string button1, string button2, string msg)
+        {
+            new msgDialog(icon, caption, button1, button2, msg).ShowDialog();
+        }
+
+        private void ShowMSG(iconSelect icon, string caption, string button1, string button2, string msg)
+        {
+            new msgDialog(icon, caption, button1, button2, msg).Show();
+        }
+
+        private void opePBShow()
+        {
+            ShowCTMode(3);
+        }
+
+        /// <summary>
+        /// lSelPly のカメラと時刻へ再生する
+        /// </summary>
+        private void playGotoDate()
+        {
+            this.OutputLog.OutputLog("[MPU_CALL]PlayGotoDate [CameraID:" + lSelPly.camID.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            opePBShow();
+            Ppanel.SetPlayTime(lSelPly.camID, lSelPly.playTime);
+            m_mpu.PlayGotoDate((short)lSelPly.SelectMode, lSelPly.camID, lSelPly.playTime);
+        }
+
+        private void Ppanel_onTLGetTime(int tl)
+        {
+            m_PostgreAcc.GetAlarmData(Ppanel.TLCamera(tl), Ppanel.TLStart(tl), Ppanel.TLEnd(tl), tl);
+            m_PostgreAcc.GetRecordData(Ppanel.TLCamera(tl), Ppanel.TLStart(tl), Ppanel.TLEnd(tl), tl);
+        }
+
+        private void opeSetDataFaceMatchingDisp()
+        {
+            int top, left, width, height, max;
+            if (m_frmFm.GetDispData(out top, out left, out width, out height, out max))
+            {
+                ClsRegAccess r = new ClsRegAccess();
+                string key = "SOFTWARE\\Lorvolin\\ASM970\\FaceMatching\\Disp";
+                r.setRegData(key, "Top", top);
+                r.setRegData(key, "Left", left);
+                r.setRegData(key, "Width", width);
+                r.setRegData(key, "Height", height);
+                r.setRegData(key, "Maximize", max);
+            }
+        }
+
+        /// <summary>
+        /// ログアウトしてログイン画面へ戻る
+        /// </summary>
+        private void NormalLogout()
+        {
+            this.OutputLog.OutputLog("[CALL]NormalLogout", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            _fConnectMPU = false;
+            controlUITimer.Stop();
+            Ppanel.opeTLClock(false);
+            FR_StopAndHide();
+            FM_StopAndHide();
+            this.Hide();
+            LoginCall();
+        }
+        #endregion 画面制御
+
+        #region スレッド
+        void controlUITimer_Tick(object sender, EventArgs e)
+        {
+            // 起動直後に一度だけ前面に出す
+            controlUITimer.Stop();
+            this.Activate();
+            this.Topmost = true;
+            this.Topmost = false;
+        }
+
+        void HealthCheckThread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            while (_fConnectMPU)
+            {
+                bool ok = m_XMLs.HealthCheck();
+                flgErrorState = !ok;
+                this.Dispatcher.Invoke(new Action(() => m_Ipanel.ServerStatus = ok ? ServerSts.NoFm : ServerSts.Error));
+                System.Threading.Thread.Sleep(Math.Max(1, _hlsIntValINI) * 1000);
+            }
+        }
+
+        void ASC970CheckThread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            while (_fConnectMPU && m_XMLs.DBChecker)
+            {
+                System.Threading.Thread.Sleep(60000);
+                if (_fConnectMPU && (m_XMLs.Load() == 0) && m_XMLs.DBCheckerLocal)
+                {
+                    m_XMLs.CopyDataToPartner();
+                }
+            }
+        }
+        #endregion スレッド
+
+        #region IPanel_その他
+        void m_Ipanel_onCameraClick(object sender, RoutedEventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_Ipanel_onCameraClick", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            ShowCTMode(1);
+        }
+
+        void m_Ipanel_onFireAlarmButtonClick(object sender, RoutedEventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_Ipanel_onFireAlarmButtonClick", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            FR_Show();
+        }
+
+        void m_Ipanel_onFaceMatchingButtonClick(object sender, RoutedEventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_Ipanel_onFaceMatchingButtonClick", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            FM_Show();
+        }
+
+        void m_Ipanel_onNdImageConverterClick(object sender, RoutedEventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_Ipanel_onNdImageConverterClick", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            string path = new ClsRegAccess().getRegString("SOFTWARE\\Lorvolin\\ASM970\\NDConverter", "Path",
+                System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NDImageConverter.exe"));
+            StartProcess(path, uc_Face.OpeLogStartUpParameter);
+        }
+
+        void m_Ipanel_onExternalAppButtonClick(object sender, RoutedEventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_Ipanel_onExternalAppButtonClick", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            StartProcess(m_externalAppPath, string.Empty);
+        }
+
+        private void StartProcess(string path, string arguments)
+        {
+            if (System.IO.File.Exists(path))
+            {
+                Process.Start(path, arguments);
+            }
+            else
+            {
+                MsgDisplay("[ERROR] Not found: " + path);
+            }
+        }
+
+        void m_Ipanel_onOperatorEnableChange(object sender, bool enable)
+        {
+            this.OutputLog.OutputLog("[EVENT]m_Ipanel_onOperatorEnableChange [" + enable.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            Lpanel.IsEnabled = enable;
+            Rpanel.IsEnabled = enable;
+            Cpanel.IsEnabled = enable;
+            Ppanel.IsEnabled = enable;
+            Spanel.IsEnabled = enable;
+        }
+        #endregion IPanel_その他
+
         #endregion  イベントハンドラ
     }
 }
