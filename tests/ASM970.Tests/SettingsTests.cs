@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using ASC970ServerInfo;
+using ASM970.Lib.Alarm;
 using ASM970.Lib.RegistryAccess;
 using ASM970.Lib.WriteLog;
 using ASM970.Lib.XML;
@@ -37,6 +39,31 @@ namespace ASM970.Tests
             Assert.Equal("1234", m_reg.GetRegLogonData(Key, "UserPW"));
             Assert.DoesNotContain("1234", m_reg.getRegString(Key, "UserPW", "1234"));
             Assert.Equal("", m_reg.GetRegLogonData(Key, "Missing"));
+        }
+
+        [Fact]
+        public void ServerListAddsTheLastUsedServerOnce()
+        {
+            const string key = "SOFTWARE\\Lorvolin\\ASM970\\Server";
+            string list = m_reg.getRegString(key, "ServerList", null), last = m_reg.getRegString(key, "Login Server", null);
+            try
+            {
+                m_reg.setRegData(key, "ServerList", " a:1,b:2,,a:1");
+                m_reg.setRegData(key, "Login Server", "c:3");
+                ClsAsc970ServerList servers = new ClsAsc970ServerList();
+                Assert.Equal(new[] { "a:1", "b:2", "c:3" }, servers.Servers);
+                Assert.Equal("c:3", servers.LastServer);
+                m_reg.setRegData(key, "Login Server", "b:2");
+                Assert.Equal(new[] { "a:1", "b:2" }, new ClsAsc970ServerList().Servers);
+            }
+            finally
+            {
+                using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key))
+                {
+                    if (list == null) k.DeleteValue("ServerList", false); else k.SetValue("ServerList", list);
+                    if (last == null) k.DeleteValue("Login Server", false); else k.SetValue("Login Server", last);
+                }
+            }
         }
     }
 
@@ -87,6 +114,10 @@ namespace ASM970.Tests
             Assert.Equal(3, x.Map.Elements("Icon").Count());
             Assert.StartsWith("Host=127.0.0.1", x.DBConnection);
             Assert.True(x.HealthCheck());
+            AlarmAssist alm = new AlarmAssist { info = x };
+            alm.setXML();
+            Assert.True(alm.SettingData.IsSound);
+            Assert.Equal("alarm.wav", alm.SettingData.SoundFile);
         }
 
         [Fact]
