@@ -42,7 +42,9 @@ namespace ASM970.Lib.EventAPI.Client.Live
 
         private void Run()
         {
-            while (m_run)
+            // A thread that a Stop and a new Start have replaced ends.
+            Thread me = Thread.CurrentThread;
+            while (m_run && me == m_thread)
             {
                 try
                 {

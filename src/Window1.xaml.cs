@@ -1305,7 +1305,8 @@ namespace ASM970.control.GUI.MainWindow
         {
             this.OutputLog.OutputLog("[MPU_CALL]PlayGotoDate [CameraID:" + lSelPly.camID.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             opePBShow();
-            Ppanel.SetPlayTime(lSelPly.camID, lSelPly.playTime);
+            // The recorder database keeps the whole camera number (unit * 100000 + camera).
+            Ppanel.SetPlayTime(m_XMLs.isGlobal ? lSelPly.camID : S_UnitID * 100000 + lSelPly.camID, lSelPly.playTime);
             m_mpu.PlayGotoDate((short)lSelPly.SelectMode, lSelPly.camID, lSelPly.playTime);
         }
 

@@ -63,8 +63,12 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             m_text.Text = e.AlarmData.Name + "\nCamera " + e.CameraData.CamListId + "\n" + e.AlarmData.Time.ToString(m_pattern);
             m_live.Visibility = Ui.Vis(e.PopupInfo?.IsLive == true);
             m_play.Visibility = Ui.Vis(e.PopupInfo?.IsPlay == true);
-            Left = TargetScreen.Right - Width;
-            Top = TargetScreen.Bottom - Height;
+            // TargetScreen is in device pixels; Left and Top are in WPF units.
+            Point br = new Point(TargetScreen.Right, TargetScreen.Bottom);
+            PresentationSource src = PresentationSource.FromVisual(Application.Current.MainWindow);
+            if (src != null) br = src.CompositionTarget.TransformFromDevice.Transform(br);
+            Left = br.X - Width;
+            Top = br.Y - Height;
             Show();
             try
             {

@@ -81,7 +81,12 @@ namespace ASM970.control.GUI.MWFRPanel
             }
         }
 
-        public void Show(bool isNormal, int mainWidth) => DisplayWindow(true);
+        // The face view stops the client while it has the area, so showing starts it again.
+        public void Show(bool isNormal, int mainWidth)
+        {
+            StartClient();
+            DisplayWindow(true);
+        }
         public void Close() => DisplayWindow(false);
         public void DisplayWindow(bool show) => Visibility = Ui.Vis(show);
 
