@@ -114,7 +114,8 @@ namespace ASM970.control.GUI.MainWindow
         /// </summary>
         private bool GetAutoLogon
         {
-            get { return new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "Auto Login", 0, 0, 1) == 1; }
+            // Once signed in automatically, a later sign-in (after logout) waits for the operator.
+            get { return !mExcutedAutoLogon && new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "Auto Login", 0, 0, 1) == 1; }
         }
 
         public Window1()
@@ -207,8 +208,8 @@ namespace ASM970.control.GUI.MainWindow
 
         private void RightPanelSetup()
         {
-            // The alarm list fills itself from the MPU's AlarmOccur; AlarmCheck asks for the
-            // alarms already active.
+            // The alarms of an earlier sign-in go; AlarmCheck asks the MPU for the active ones.
+            Rpanel.Clear();
         }
 
         private void PBPanelNormalSetup()
@@ -1237,10 +1238,11 @@ namespace ASM970.control.GUI.MainWindow
             }
             bool search = (m_viewMode == VIEWMODE.SEARCH_MAP) || (m_viewMode == VIEWMODE.CONTROLLER_SEARCH_MAP);
             bool parts = (m_viewMode == VIEWMODE.PARTS);
+            // The panel that is not shown full size is marked compact; from the parts view the
+            // search view is opened again through the controller.
+            Cpanel.IsCompactStyle = !parts && (m_viewMode != VIEWMODE.CONTROLLER) && (m_viewMode != VIEWMODE.CONTROLLER_MAP);
             if (!parts)
             {
-                // The panel that is not shown full size is marked compact.
-                Cpanel.IsCompactStyle = (m_viewMode != VIEWMODE.CONTROLLER) && (m_viewMode != VIEWMODE.CONTROLLER_MAP);
                 Ppanel.IsCompactStyle = (m_viewMode != VIEWMODE.PLAYBACK);
             }
             Cpanel.Visibility = ToVisibility(!parts && m_viewMode != VIEWMODE.PLAYBACK && m_viewMode != VIEWMODE.SEARCH_MAP);
@@ -1338,10 +1340,17 @@ namespace ASM970.control.GUI.MainWindow
         {
             this.OutputLog.OutputLog("[CALL]NormalLogout", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             _fConnectMPU = false;
+            flgErrorState = false;
+            IsOpenSPanel = false;
             controlUITimer.Stop();
             Ppanel.opeTLClock(false);
             FR_StopAndHide();
             FM_StopAndHide();
+            // The next sign-in applies its start mode to a normal window.
+            if (this.WindowStyle == WindowStyle.None)
+            {
+                ChangeFullScreen();
+            }
             this.Hide();
             LoginCall();
         }

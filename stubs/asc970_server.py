@@ -1,11 +1,11 @@
 # Stands in for the ASC970 server and the face server: serves a data folder over HTTP on 127.0.0.1.
-# Usage: python3 asc970_server.py [port (8970)] [folder (asc970 beside this script)]
+# Usage: python3 asc970_server.py [port (80)] [folder (asc970 beside this script)]
 import os
 import sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import unquote
 
-PORT = int(sys.argv[1]) if len(sys.argv) > 1 else 8970
+PORT = int(sys.argv[1]) if len(sys.argv) > 1 else 80
 ROOT = os.path.abspath(sys.argv[2] if len(sys.argv) > 2 else os.path.join(os.path.dirname(os.path.abspath(__file__)), "asc970"))
 
 

@@ -78,6 +78,10 @@ namespace ASM970.control.GUI.SPanel
                 return;
             }
             m_searching = true;
+            // The result panel of the chosen kind is the one shown.
+            m_ar.VisibleChangeResultWindow(isAlarmlog);
+            m_or.VisibleChangeResultWindow(isOpelog);
+            m_sr.VisibleChangeResultWindow(!isAlarmlog && !isOpelog);
             if (isAlarmlog)
             {
                 m_db.GetAlarmData(cam, from, to, 0);

@@ -35,6 +35,11 @@ namespace ASM970.control.GUI.RPanel
             Content = m_list;
         }
 
+        public void Clear()
+        {
+            m_list.Items.Clear();
+        }
+
         public void AddAlarm(AlarmSt alarm)
         {
             m_list.Items.Insert(0, new ListBoxItem { Tag = alarm, Content = alarm.Time.ToString("yyyy/MM/dd HH:mm:ss") + "  Cam " + alarm.CameraID + "  Alarm " + alarm.AlarmID });

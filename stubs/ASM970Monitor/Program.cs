@@ -21,7 +21,14 @@ namespace ASM970Monitor
         public static void Main(string[] args)
         {
             string name = "ASM970Monitor" + (args.Length > 0 ? args[0] : "0");
-            ChannelServices.RegisterChannel(new IpcServerChannel(name), false);
+            try
+            {
+                ChannelServices.RegisterChannel(new IpcServerChannel(name), false);
+            }
+            catch (Exception)
+            {
+                return; // this monitor is served already (the controller signed in again)
+            }
             RemotingServices.Marshal(new ExtDisp(), "ExtDisp", typeof(IExtDisp));
             Console.WriteLine("ipc://" + name + "/ExtDisp");
             Thread.Sleep(Timeout.Infinite);
