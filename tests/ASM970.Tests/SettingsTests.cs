@@ -128,6 +128,25 @@ namespace ASM970.Tests
         }
 
         [Fact]
+        public void LoadTellsUnreadableFromMissingAndKeepsTheLastGoodSettings()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), file = Path.Combine(dir, "ASM970", "ServerInfo.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<ServerInfo><Operator ID=\"1\" Password=\"1234\" Name=\"A\"/><Controller LocalAddress=\"127.0.0.1\"/></ServerInfo>");
+            using (StubServer server = new StubServer(dir))
+            {
+                XMLServerInfo x = new XMLServerInfo(server.Address, "127.0.0.1", 1, 1234);
+                Assert.Equal(0, x.Load());
+                File.WriteAllText(file, "<ServerInfo");
+                Assert.Equal(-3, x.Load());
+                File.Delete(file);
+                Assert.Equal(-10, x.Load());
+                Assert.Equal("A", x.OperatorName);
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void LoadGivesMinusOneWhenNoServerListens()
         {
             XMLServerInfo x = new XMLServerInfo("127.0.0.1:1", "127.0.0.1", 1, 1234);

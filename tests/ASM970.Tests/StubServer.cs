@@ -7,14 +7,18 @@ using System.Threading;
 
 namespace ASM970.Tests
 {
-    // xunit fixture: stubs/asc970_server.py on a free port of 127.0.0.1.
+    // xunit fixture: stubs/asc970_server.py on a free port of 127.0.0.1, serving stubs/asc970 or a folder given.
     public class StubServer : IDisposable
     {
         private readonly Process m_proc;
 
         public string Address { get; private set; }
 
-        public StubServer()
+        public StubServer() : this(null)
+        {
+        }
+
+        internal StubServer(string folder)
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "ASM970.sln")))
@@ -28,7 +32,7 @@ namespace ASM970.Tests
             Address = "127.0.0.1:" + port;
             string stubs = Path.Combine(root, "stubs");
             m_proc = Process.Start(new ProcessStartInfo("python3",
-                "\"" + Path.Combine(stubs, "asc970_server.py") + "\" " + port + " \"" + Path.Combine(stubs, "asc970") + "\"")
+                "\"" + Path.Combine(stubs, "asc970_server.py") + "\" " + port + " \"" + (folder ?? Path.Combine(stubs, "asc970")) + "\"")
             { UseShellExecute = false });
             for (int i = 0; ; i++)
             {
