@@ -32,6 +32,11 @@ namespace ASM970.Lib.OperationLog
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OpeLog") + Path.DirectorySeparatorChar;
         }
 
+        public static string GetOpeLogFilePath(DateTime day)
+        {
+            return Path.Combine(GetOpeLogFolderPath(), "OPE_" + day.ToString("yyyyMMdd") + ".csv");
+        }
+
         public static string GetNDConvProcParam()
         {
             return "\"" + string.Join(":::", m_opeId, m_opeName, m_ctrlId, m_ctrlName, m_unitId) + "\"";
@@ -101,7 +106,7 @@ namespace ASM970.Lib.OperationLog
             lock (m_lock)
             {
                 Directory.CreateDirectory(folder);
-                File.AppendAllText(Path.Combine(folder, "OPE_" + now.ToString("yyyyMMdd") + ".csv"), line, Encoding.UTF8);
+                File.AppendAllText(GetOpeLogFilePath(now), line, Encoding.UTF8);
             }
         }
 

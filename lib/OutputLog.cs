@@ -11,11 +11,12 @@ namespace ASM970.control.GUI.WriteLog
     {
         private static readonly object s_lock = new object();
 
+        // 0 ERROR, 1 DEBUG, 2 VERBOSE: lines above the set level are left out.
+        private readonly int m_level = new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\System", "LogLevel", 0, 0, 2);
+
         public void OutputLog(string msg, LogLevel level)
         {
-            // 0 ERROR, 1 DEBUG, 2 VERBOSE: lines above the set level are left out.
-            int max = new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\System", "LogLevel", 0, 0, 2);
-            if ((int)level > max)
+            if ((int)level > m_level)
             {
                 return;
             }

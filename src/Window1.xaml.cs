@@ -144,6 +144,7 @@ namespace ASM970.control.GUI.MainWindow
             this.OutputLog.OutputLog("[CALL]Dispose", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             _fConnectMPU = false;
             controlUITimer.Stop();
+            Ppanel.opeTLClock(false);
             FR_StopAndHide();
             FM_StopAndHide();
         }
@@ -215,6 +216,8 @@ namespace ASM970.control.GUI.MainWindow
         private void PBPanelNormalSetup()
         {
             m_PostgreAcc.ConnectionString = m_XMLs.DBConnection;
+            Ppanel_onTLGetTime(0);
+            Ppanel_onTLGetTime(1);
             Ppanel.opeTLClock(true);
         }
 
@@ -1245,20 +1248,15 @@ namespace ASM970.control.GUI.MainWindow
             {
                 Ppanel.IsCompactStyle = (m_viewMode != VIEWMODE.PLAYBACK);
             }
-            Cpanel.Visibility = ToVisibility(!parts && m_viewMode != VIEWMODE.PLAYBACK && m_viewMode != VIEWMODE.SEARCH_MAP);
-            Ppanel.Visibility = ToVisibility(m_viewMode == VIEWMODE.PLAYBACK || m_viewMode == VIEWMODE.CONTROLLER_PLAYBACK || m_viewMode == VIEWMODE.SEARCH_MAP);
-            Spanel.Visibility = ToVisibility(search);
-            Mpanel.Visibility = ToVisibility(search || m_viewMode == VIEWMODE.CONTROLLER_MAP);
-            Grid_Parts.Visibility = ToVisibility(parts);
+            Cpanel.Visibility = FMPanel.Ui.Vis(!parts && m_viewMode != VIEWMODE.PLAYBACK && m_viewMode != VIEWMODE.SEARCH_MAP);
+            Ppanel.Visibility = FMPanel.Ui.Vis(m_viewMode == VIEWMODE.PLAYBACK || m_viewMode == VIEWMODE.CONTROLLER_PLAYBACK || m_viewMode == VIEWMODE.SEARCH_MAP);
+            Spanel.Visibility = FMPanel.Ui.Vis(search);
+            Mpanel.Visibility = FMPanel.Ui.Vis(search || m_viewMode == VIEWMODE.CONTROLLER_MAP);
+            Grid_Parts.Visibility = FMPanel.Ui.Vis(parts);
             if (!search)
             {
                 SRPanelSetup();
             }
-        }
-
-        private static Visibility ToVisibility(bool visible)
-        {
-            return visible ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private int getUnderPanelOpenMode()
@@ -1339,13 +1337,9 @@ namespace ASM970.control.GUI.MainWindow
         private void NormalLogout()
         {
             this.OutputLog.OutputLog("[CALL]NormalLogout", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
-            _fConnectMPU = false;
+            Dispose();
             flgErrorState = false;
             IsOpenSPanel = false;
-            controlUITimer.Stop();
-            Ppanel.opeTLClock(false);
-            FR_StopAndHide();
-            FM_StopAndHide();
             // The next sign-in applies its start mode to a normal window.
             if (this.WindowStyle == WindowStyle.None)
             {

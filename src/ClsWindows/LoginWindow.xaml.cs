@@ -45,9 +45,10 @@ namespace ASM970.Lib.ClsWindows
 
         private void OnShown(object sender, System.EventArgs e)
         {
+            if (!AutoLogon) return;
             ClsRegAccess reg = new ClsRegAccess();
             string id = reg.GetRegLogonData(Key, "UserID"), pw = reg.GetRegLogonData(Key, "UserPW");
-            if (!AutoLogon || id == "" || pw == "") return;
+            if (id == "" || pw == "") return;
             txt_user.Text = id;
             txt_pass.Password = pw;
             OnOK(this, null);

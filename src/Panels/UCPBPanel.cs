@@ -77,13 +77,14 @@ namespace ASM970.control.GUI.PBPanel
             SetData(m_rec, result, ret, mode);
         }
 
-        // Starting the clock puts both timelines back on the present.
+        // Starting the clock puts both timelines back on the present; their data is asked for
+        // each minute from then on.
         public void opeTLClock(bool start)
         {
             if (start)
             {
                 m_live[0] = m_live[1] = true;
-                m_tick = 0;
+                m_tick = 1;
                 m_clock.Start();
             }
             else

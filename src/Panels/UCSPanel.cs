@@ -102,7 +102,7 @@ namespace ASM970.control.GUI.SPanel
             ArrayList ret = new ArrayList();
             for (DateTime day = from.Date; day <= to.Date; day = day.AddDays(1))
             {
-                string file = Path.Combine(clsCtrlOpeLog.GetOpeLogFolderPath(), "OPE_" + day.ToString("yyyyMMdd") + ".csv");
+                string file = clsCtrlOpeLog.GetOpeLogFilePath(day);
                 try
                 {
                     using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.UTF8))

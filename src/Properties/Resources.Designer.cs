@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 using System.Runtime.CompilerServices;
 
@@ -7,13 +6,12 @@ namespace ASM970.control.GUI.MainWindow.Properties
     internal class Resources
     {
         private static ResourceManager resourceMan;
-        internal static CultureInfo resourceCulture;
 
         internal static ResourceManager ResourceManager =>
             resourceMan ?? (resourceMan = new ResourceManager("ASM970.control.GUI.MainWindow.Properties.Resources", typeof(Resources).Assembly));
 
         // Each property reads the resource of its own name.
-        private static string Get([CallerMemberName] string name = null) => ResourceManager.GetString(name, resourceCulture);
+        private static string Get([CallerMemberName] string name = null) => ResourceManager.GetString(name);
 
         internal static string msg5053 => Get();
         internal static string msg5061 => Get();
