@@ -116,7 +116,7 @@ namespace ASM970.Tests
                 var first = faces[0];
                 Assert.Equal(90, first.Similarity);
                 Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0), first.Time);
-                Assert.Equal("http://127.0.0.1/face/r1.jpg", first.registeredFaceUri);
+                Assert.Equal("http://127.0.0.1/face/r1.bmp", first.registeredFaceUri);
             }
         }
     }
