@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.IO;
 using System.Net;
 using System.Xml.Linq;
 
@@ -30,28 +30,45 @@ namespace ASM970.Lib.Logic.FaceMatching
         /// <summary>POSTs the face image; the faces answered. Throws when the server fails.</summary>
         public List<FaceAlarmData> Search(byte[] face, int mode)
         {
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(m_url + "search?mode=" + mode);
-            req.Method = "POST";
-            req.ContentType = "application/octet-stream";
-            req.Timeout = 10000;
-            face = face ?? new byte[0];
-            using (var s = req.GetRequestStream())
-            {
-                s.Write(face, 0, face.Length);
-            }
             XDocument doc;
-            using (WebResponse res = req.GetResponse())
+            using (WebResponse res = Post("search?mode=" + mode, face))
             {
                 doc = XDocument.Load(res.GetResponseStream());
             }
-            return doc.Root.Elements("Face").Select(e => new FaceAlarmData
+            List<FaceAlarmData> ret = new List<FaceAlarmData>();
+            foreach (XElement e in doc.Root.Elements("Face"))
             {
-                Name = (string)e.Attribute("Name") ?? "",
-                Similarity = (int?)e.Attribute("Similarity") ?? 0,
-                Time = (DateTime?)e.Attribute("Time") ?? DateTime.MinValue,
-                matchingFaceUri = (string)e.Attribute("MatchingFaceUri") ?? "",
-                registeredFaceUri = (string)e.Attribute("RegisteredFaceUri") ?? "",
-            }).ToList();
+                FaceAlarmData d = new FaceAlarmData();
+                d.Name = (string)e.Attribute("Name") ?? "";
+                d.Similarity = (int?)e.Attribute("Similarity") ?? 0;
+                d.Time = (DateTime?)e.Attribute("Time") ?? DateTime.MinValue;
+                d.matchingFaceUri = (string)e.Attribute("MatchingFaceUri") ?? "";
+                d.registeredFaceUri = (string)e.Attribute("RegisteredFaceUri") ?? "";
+                ret.Add(d);
+            }
+            return ret;
+        }
+
+        /// <summary>POSTs the face image to be registered under the name. Throws when the server fails.</summary>
+        public void Register(byte[] face, string name)
+        {
+            using (Post("register?name=" + Uri.EscapeDataString(name ?? ""), face))
+            {
+            }
+        }
+
+        private WebResponse Post(string path, byte[] body)
+        {
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(m_url + path);
+            req.Method = "POST";
+            req.ContentType = "application/octet-stream";
+            req.Timeout = 10000;
+            body = body ?? new byte[0];
+            using (Stream s = req.GetRequestStream())
+            {
+                s.Write(body, 0, body.Length);
+            }
+            return req.GetResponse();
         }
     }
 }

@@ -55,29 +55,100 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             Title = "Face matching";
             MinWidth = 640;
             MinHeight = 480;
-            Left = Top = 100;
+            Left = 100;
+            Top = 100;
             Width = 800;
             Height = 600;
         }
 
-        public event VideoControlEventHandler VideoControl { add => m_c.VideoControl += value; remove => m_c.VideoControl -= value; }
-        public event EventHandler<UCFaceMatchingBase.AlarmNoticeEventArgs> FaceMatchingAlarmEvent { add => m_c.FaceMatchingAlarmEvent += value; remove => m_c.FaceMatchingAlarmEvent -= value; }
-        public event EventHandler onMsgDisplay { add => m_c.onMsgDisplay += value; remove => m_c.onMsgDisplay -= value; }
-        public event EventHandler onOpeLogWrite { add => m_c.onOpeLogWrite += value; remove => m_c.onOpeLogWrite -= value; }
+        public event VideoControlEventHandler VideoControl
+        {
+            add { m_c.VideoControl += value; }
+            remove { m_c.VideoControl -= value; }
+        }
 
-        public bool ConfirmAlmDel { get => m_c.ConfirmAlmDel; set => m_c.ConfirmAlmDel = value; }
-        public bool IsAlarmDeletePerfectry { set => m_c.IsAlarmDeletePerfectry = value; }
-        public bool AlarmAutoChange { get => m_c.AlarmAutoChange; set => m_c.AlarmAutoChange = value; }
-        public bool SimilarityVisibled { set => m_c.SimilarityVisibled = value; }
-        public bool ReportPageVisibled { set => m_c.ReportPageVisibled = value; }
-        public int StartPage { set => m_c.StartPage = value; }
-        public bool GetLatestAlarm { set => m_c.GetLatestAlarm = value; }
-        public bool IsSearchTheadStarting => m_c.IsSearchTheadStarting;
-        public XMLServerInfo XMLSververInfo { set => m_c.XMLSververInfo = value; }
+        public event EventHandler<UCFaceMatchingBase.AlarmNoticeEventArgs> FaceMatchingAlarmEvent
+        {
+            add { m_c.FaceMatchingAlarmEvent += value; }
+            remove { m_c.FaceMatchingAlarmEvent -= value; }
+        }
 
-        public void Show(bool n, int w) { m_c.Show(n, w); Front(); }
-        public void ShowByAlarm(bool n, int w) { m_c.ShowByAlarm(n, w); Front(); }
-        public void ShowByAlarmListClick(bool n, int w) { m_c.ShowByAlarmListClick(n, w); Front(); }
+        public event EventHandler onMsgDisplay
+        {
+            add { m_c.onMsgDisplay += value; }
+            remove { m_c.onMsgDisplay -= value; }
+        }
+
+        public event EventHandler onOpeLogWrite
+        {
+            add { m_c.onOpeLogWrite += value; }
+            remove { m_c.onOpeLogWrite -= value; }
+        }
+
+        public bool ConfirmAlmDel
+        {
+            get { return m_c.ConfirmAlmDel; }
+            set { m_c.ConfirmAlmDel = value; }
+        }
+
+        public bool IsAlarmDeletePerfectry
+        {
+            set { m_c.IsAlarmDeletePerfectry = value; }
+        }
+
+        public bool AlarmAutoChange
+        {
+            get { return m_c.AlarmAutoChange; }
+            set { m_c.AlarmAutoChange = value; }
+        }
+
+        public bool SimilarityVisibled
+        {
+            set { m_c.SimilarityVisibled = value; }
+        }
+
+        public bool ReportPageVisibled
+        {
+            set { m_c.ReportPageVisibled = value; }
+        }
+
+        public int StartPage
+        {
+            set { m_c.StartPage = value; }
+        }
+
+        public bool GetLatestAlarm
+        {
+            set { m_c.GetLatestAlarm = value; }
+        }
+
+        public bool IsSearchTheadStarting
+        {
+            get { return m_c.IsSearchTheadStarting; }
+        }
+
+        public XMLServerInfo XMLSververInfo
+        {
+            set { m_c.XMLSververInfo = value; }
+        }
+
+        public void Show(bool isNormal, int mainWidth)
+        {
+            m_c.Show(isNormal, mainWidth);
+            Front();
+        }
+
+        public void ShowByAlarm(bool isNormal, int mainWidth)
+        {
+            m_c.ShowByAlarm(isNormal, mainWidth);
+            Front();
+        }
+
+        public void ShowByAlarmListClick(bool isNormal, int mainWidth)
+        {
+            m_c.ShowByAlarmListClick(isNormal, mainWidth);
+            Front();
+        }
 
         private void Front()
         {
@@ -85,13 +156,40 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             Activate();
         }
 
-        public void SetCulture(int l) => m_c.SetCulture(l);
-        public void SetDayFormat(int d, int t) => m_c.SetDayFormat(d, t);
-        public void SetupDataFromXML() => m_c.SetupDataFromXML();
-        public void SetFaceData(Dictionary<string, int> d) => m_c.SetFaceData(d);
-        public void ThisFaceTo1Click(object s, TimelineIconContextMenuEventArgs e) => m_c.ThisFaceTo1Click(s, e);
-        public void ThisFaceTo2Click(object s, TimelineIconContextMenuEventArgs e) => m_c.ThisFaceTo2Click(s, e);
-        public void SetKnowWhoImage(BitmapImage i, int opeNo) => m_c.SetKnowWhoImage(i, opeNo);
+        public void SetCulture(int language)
+        {
+            m_c.SetCulture(language);
+        }
+
+        public void SetDayFormat(int dayFormat, int timeFormat)
+        {
+            m_c.SetDayFormat(dayFormat, timeFormat);
+        }
+
+        public void SetupDataFromXML()
+        {
+            m_c.SetupDataFromXML();
+        }
+
+        public void SetFaceData(Dictionary<string, int> data)
+        {
+            m_c.SetFaceData(data);
+        }
+
+        public void ThisFaceTo1Click(object sender, TimelineIconContextMenuEventArgs e)
+        {
+            m_c.ThisFaceTo1Click(sender, e);
+        }
+
+        public void ThisFaceTo2Click(object sender, TimelineIconContextMenuEventArgs e)
+        {
+            m_c.ThisFaceTo2Click(sender, e);
+        }
+
+        public void SetKnowWhoImage(BitmapImage image, int opeNo)
+        {
+            m_c.SetKnowWhoImage(image, opeNo);
+        }
 
         public bool GetDispData(out int top, out int left, out int width, out int height, out int maximize)
         {
@@ -99,7 +197,7 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             left = (int)Left;
             width = (int)Width;
             height = (int)Height;
-            maximize = WindowState == WindowState.Maximized ? 1 : 0;
+            maximize = (WindowState == WindowState.Maximized) ? 1 : 0;
             return true;
         }
 
@@ -109,7 +207,7 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             Left = left;
             Width = width;
             Height = height;
-            WindowState = maximize == 1 ? WindowState.Maximized : WindowState.Normal;
+            WindowState = (maximize == 1) ? WindowState.Maximized : WindowState.Normal;
         }
 
         // Close only hides the window until Dispose.

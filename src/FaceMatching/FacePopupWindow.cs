@@ -16,13 +16,13 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
     {
         public event VideoControlEventHandler VideoControl;
         public event EventHandler<EventArgs> AlarmListButtonClick;
-        public System.Drawing.Rectangle TargetScreen { get; set; }
 
         private readonly Image m_match = Ui.Face(), m_reg = Ui.Face();
-        private readonly TextBlock m_text = new TextBlock { Margin = new Thickness(4) };
+        private readonly TextBlock m_text = new TextBlock();
         private readonly Button m_live, m_play;
         private UCFaceMatchingBase.AlarmNoticeEventArgs m_alarm;
         private AlarmSettingData m_sound;
+        private System.Drawing.Rectangle m_targetScreen;
         private string m_pattern = ASM970SysData.DatePattern(0, 0);
         private bool m_end;
 
@@ -35,25 +35,73 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             ShowActivated = false;
             ShowInTaskbar = false;
             WindowStyle = WindowStyle.ToolWindow;
-            m_live = Ui.Btn("Live", () => Video(clsVideoControlEventArgs.ControlTypes.LIVE));
-            m_play = Ui.Btn("Play", () => Video(clsVideoControlEventArgs.ControlTypes.Playback));
+            m_text.Margin = new Thickness(4);
+            m_live = Ui.Btn("Live", new RoutedEventHandler(Live_Click));
+            m_play = Ui.Btn("Play", new RoutedEventHandler(Play_Click));
             StackPanel root = new StackPanel();
             root.Children.Add(Ui.Row(m_match, m_reg));
             root.Children.Add(m_text);
-            root.Children.Add(Ui.Row(m_live, m_play, Ui.Btn("Alarm list", () => AlarmListButtonClick?.Invoke(this, EventArgs.Empty))));
+            root.Children.Add(Ui.Row(m_live, m_play, Ui.Btn("Alarm list", new RoutedEventHandler(AlarmList_Click))));
             Content = root;
+        }
+
+        public System.Drawing.Rectangle TargetScreen
+        {
+            get { return m_targetScreen; }
+            set { m_targetScreen = value; }
+        }
+
+        private void Live_Click(object sender, RoutedEventArgs e)
+        {
+            Video(clsVideoControlEventArgs.ControlTypes.LIVE);
+        }
+
+        private void Play_Click(object sender, RoutedEventArgs e)
+        {
+            Video(clsVideoControlEventArgs.ControlTypes.Playback);
+        }
+
+        private void AlarmList_Click(object sender, RoutedEventArgs e)
+        {
+            EventHandler<EventArgs> h = AlarmListButtonClick;
+            if (h != null)
+            {
+                h(this, EventArgs.Empty);
+            }
         }
 
         private void Video(clsVideoControlEventArgs.ControlTypes type)
         {
-            if (m_alarm == null) return;
-            VideoControl?.Invoke(this, new clsVideoControlEventArgs { ControlType = type, CamId = m_alarm.CameraData.CamListId.ToString(), PlayTime = m_alarm.AlarmData.Time });
+            VideoControlEventHandler h = VideoControl;
+            if ((m_alarm != null) && (h != null))
+            {
+                clsVideoControlEventArgs e = new clsVideoControlEventArgs();
+                e.ControlType = type;
+                e.CamId = m_alarm.CameraData.CamListId.ToString();
+                e.PlayTime = m_alarm.AlarmData.Time;
+                h(this, e);
+            }
         }
 
-        public void UpdateAlarmSoundSetting(AlarmSettingData setting) => m_sound = setting;
-        public void SetCulture(int language) => Language = Ui.Lang(language);
-        public void SetDayFormat(int dayFormat, int timeFormat) => m_pattern = ASM970SysData.DatePattern(dayFormat, timeFormat);
-        public void AllPopupClose() => Hide();
+        public void UpdateAlarmSoundSetting(AlarmSettingData setting)
+        {
+            m_sound = setting;
+        }
+
+        public void SetCulture(int language)
+        {
+            Language = Ui.Lang(language);
+        }
+
+        public void SetDayFormat(int dayFormat, int timeFormat)
+        {
+            m_pattern = ASM970SysData.DatePattern(dayFormat, timeFormat);
+        }
+
+        public void AllPopupClose()
+        {
+            Hide();
+        }
 
         public void Update(UCFaceMatchingBase.AlarmNoticeEventArgs e)
         {
@@ -61,26 +109,41 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
             m_match.Source = Img(e.AlarmData.matchingFaceUri);
             m_reg.Source = Img(e.AlarmData.registeredFaceUri);
             m_text.Text = e.AlarmData.Name + "\nCamera " + e.CameraData.CamListId + "\n" + e.AlarmData.Time.ToString(m_pattern);
-            m_live.Visibility = Ui.Vis(e.PopupInfo?.IsLive == true);
-            m_play.Visibility = Ui.Vis(e.PopupInfo?.IsPlay == true);
+            m_live.Visibility = Ui.Vis((e.PopupInfo != null) && e.PopupInfo.IsLive);
+            m_play.Visibility = Ui.Vis((e.PopupInfo != null) && e.PopupInfo.IsPlay);
             // TargetScreen is in device pixels; Left and Top are in WPF units.
-            Point br = new Point(TargetScreen.Right, TargetScreen.Bottom);
+            Point br = new Point(m_targetScreen.Right, m_targetScreen.Bottom);
             PresentationSource src = PresentationSource.FromVisual(Application.Current.MainWindow);
-            if (src != null) br = src.CompositionTarget.TransformFromDevice.Transform(br);
+            if (src != null)
+            {
+                br = src.CompositionTarget.TransformFromDevice.Transform(br);
+            }
             Left = br.X - Width;
             Top = br.Y - Height;
             Show();
             try
             {
-                if (m_sound != null && m_sound.IsSound) new SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_sound.SoundFile)).Play();
+                if ((m_sound != null) && m_sound.IsSound)
+                {
+                    new SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_sound.SoundFile)).Play();
+                }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // no sound file: the popup is shown without sound
+            }
         }
 
         private static BitmapImage Img(string uri)
         {
-            try { return new BitmapImage(new Uri(uri)); }
-            catch (Exception) { return null; }
+            try
+            {
+                return new BitmapImage(new Uri(uri));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         // Only Close ends the window; closing it on screen hides it.

@@ -31,5 +31,10 @@ namespace ASM970.control.GUI.MainWindow.Properties
         internal static string msg5150 => Get();
         internal static string msg5206 => Get();
         internal static string msg_5108 => Get();
+        internal static string msgFaceImageError => Get();
+        internal static string msgFaceRegisterError => Get();
+        internal static string msgFaceSearch => Get();
+        internal static string msgFaceSearchError => Get();
+        internal static string msgFaceSelect => Get();
     }
 }

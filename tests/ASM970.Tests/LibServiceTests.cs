@@ -107,16 +107,19 @@ namespace ASM970.Tests
     public class ClsFaceServerTests
     {
         [Fact]
-        public void SearchReadsTheFacesTheServerAnswers()
+        public void RegisteredFaceIsAnsweredFirstForItsOwnImage()
         {
             using (var server = new StubServer())
             {
-                var faces = new ClsFaceServer("http://" + server.Address + "/face/").Search(new byte[] { 1, 2, 3 }, 0);
-                Assert.Equal(new[] { "Taro Yamada", "Hanako Sato", "Jiro Suzuki" }, faces.Select(f => f.Name));
-                var first = faces[0];
-                Assert.Equal(90, first.Similarity);
-                Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0), first.Time);
-                Assert.Equal("http://127.0.0.1/face/r1.bmp", first.registeredFaceUri);
+                var face = new ClsFaceServer("http://" + server.Address + "/face/");
+                byte[] image = Enumerable.Range(0, 500).Select(i => (byte)(i * 7)).ToArray();
+                face.Register(image, "Ichiro Tanaka");
+                var faces = face.Search(image, 5);
+                Assert.Equal(4, faces.Count);
+                Assert.Equal("Ichiro Tanaka", faces[0].Name);
+                Assert.Equal(100, faces[0].Similarity);
+                Assert.True(faces[1].Similarity >= faces[3].Similarity && faces[0].Time > DateTime.Now.AddMinutes(-1));
+                Assert.Equal(faces[0].registeredFaceUri, faces[0].matchingFaceUri);
             }
         }
     }
