@@ -140,7 +140,7 @@ namespace ASM970.Lib.OperationLog
         {
             public static class FaceMon
             {
-                public enum OpeType { RELAY_TO_PLAY, RELAY_TO_LIVE, FACE_SEARCH }
+                public enum OpeType { RELAY_TO_PLAY, FACE_SEARCH }
 
                 public static void Write(OpeType type)
                 {

@@ -114,8 +114,9 @@ namespace ASM970.control.GUI.MainWindow
         /// </summary>
         private bool GetAutoLogon
         {
-            // Once signed in automatically, a later sign-in (after logout) waits for the operator.
-            get { return !mExcutedAutoLogon && new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "Auto Login", 0, 0, 1) == 1; }
+            // Only at the program's start (no server settings loaded yet): after a logout the login
+            // window waits for the operator.
+            get { return (m_XMLs == null) && (new ClsRegAccess().getRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "Auto Login", 0, 0, 1) == 1); }
         }
 
         public Window1()
@@ -147,6 +148,16 @@ namespace ASM970.control.GUI.MainWindow
             Ppanel.opeTLClock(false);
             FR_StopAndHide();
             FM_StopAndHide();
+        }
+
+        /// <summary>
+        /// 画面を閉じる時はログアウトと同じ終了処理
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]OnClosed", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            Dispose();
+            base.OnClosed(e);
         }
 
         private void XMLServerSetup()
@@ -216,9 +227,10 @@ namespace ASM970.control.GUI.MainWindow
         private void PBPanelNormalSetup()
         {
             m_PostgreAcc.ConnectionString = m_XMLs.DBConnection;
+            // Starting the clock puts both timelines on now before their data is asked for.
+            Ppanel.opeTLClock(true);
             Ppanel_onTLGetTime(0);
             Ppanel_onTLGetTime(1);
-            Ppanel.opeTLClock(true);
         }
 
         private void SetupWindowSetup()

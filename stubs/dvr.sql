@@ -14,3 +14,11 @@ INSERT INTO record VALUES
  (100001, '2026-12-01 13:00:00', '2026-12-01 18:00:00'),
  (100002, '2026-12-01 09:00:00', '2026-12-01 11:00:00'),
  (100002, '2026-12-01 20:00:00', '2026-12-01 22:00:00');
+-- Sample rows relative to the load time, so that the timelines at sign-in show something.
+INSERT INTO alarm VALUES
+ (11, 100001, now() - interval '20 minutes', 1, 1, 1),
+ (12, 100002, now() - interval '45 minutes', 3, 1, 2),
+ (13, 100001, now() - interval '5 hours', 1, 1, 1);
+INSERT INTO record VALUES
+ (100001, now() - interval '2 hours', now()),
+ (100002, now() - interval '1 day', now() - interval '30 minutes');

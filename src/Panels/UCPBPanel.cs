@@ -77,13 +77,17 @@ namespace ASM970.control.GUI.PBPanel
             SetData(m_rec, result, ret, mode);
         }
 
-        // Starting the clock puts both timelines back on the present; their data is asked for
-        // each minute from then on.
+        // Starting the clock puts both timelines on the present, all cameras; their data is asked
+        // for each minute from then on.
         public void opeTLClock(bool start)
         {
             if (start)
             {
-                m_live[0] = m_live[1] = true;
+                m_live[0] = true;
+                m_live[1] = true;
+                m_cam[0] = 0;
+                m_cam[1] = 0;
+                MoveToNow();
                 m_tick = 1;
                 m_clock.Start();
             }

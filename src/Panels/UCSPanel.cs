@@ -21,8 +21,8 @@ namespace ASM970.control.GUI.SPanel
         private readonly RadioButton m_alarm = new RadioButton { Content = "Alarm log", IsChecked = true };
         private readonly RadioButton m_ope = new RadioButton { Content = "Operation log" };
         private readonly RadioButton m_rec = new RadioButton { Content = "Recordings" };
-        private readonly TextBox m_from = new TextBox { Text = DateTime.Now.AddDays(-1).ToString(Pattern) };
-        private readonly TextBox m_to = new TextBox { Text = DateTime.Now.ToString(Pattern) };
+        private readonly TextBox m_from = new TextBox();
+        private readonly TextBox m_to = new TextBox();
         private readonly TextBox m_cam = new TextBox { Text = "0" };
         private PostgreSQLAcc m_db;
         private UCARPanel m_ar;
@@ -33,7 +33,7 @@ namespace ASM970.control.GUI.SPanel
         public UCSPanel()
         {
             Button search = new Button { Content = "Search", Margin = new Thickness(0, 4, 0, 0) };
-            search.Click += (s, e) => Search();
+            search.Click += new RoutedEventHandler(Search_Click);
             StackPanel p = new StackPanel { Width = 200, Margin = new Thickness(4) };
             foreach (UIElement el in new UIElement[] { m_alarm, m_ope, m_rec, new Label { Content = "From" }, m_from,
                 new Label { Content = "To" }, m_to, new Label { Content = "Camera (0 = all)" }, m_cam, search })
@@ -41,6 +41,7 @@ namespace ASM970.control.GUI.SPanel
                 p.Children.Add(el);
             }
             Content = p;
+            IsVisibleChanged += new DependencyPropertyChangedEventHandler(UCSPanel_IsVisibleChanged);
         }
 
         public bool IsNowSearching
@@ -64,15 +65,26 @@ namespace ASM970.control.GUI.SPanel
             m_or = or;
             m_sr = sr;
             m_db = new PostgreSQLAcc(dbConnection);
-            m_db.onAlmDataReturn += (result, ret, mode, host) => Done(m_ar.SetResult, ret);
-            m_db.onRecordDataReturn += (result, ret, mode, host) => Done(m_sr.SetResult, ret);
+            m_db.onAlmDataReturn += new DataReturnHandler(m_db_onAlmDataReturn);
+            m_db.onRecordDataReturn += new DataReturnHandler(m_db_onRecordDataReturn);
         }
 
-        private void Search()
+        // Each time the view is shown and no search runs, the range is the last day up to now.
+        private void UCSPanel_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (IsVisible && !m_searching)
+            {
+                DateTime now = DateTime.Now;
+                m_from.Text = now.AddDays(-1).ToString(Pattern);
+                m_to.Text = now.ToString(Pattern);
+            }
+        }
+
+        private void Search_Click(object sender, RoutedEventArgs e)
         {
             DateTime from, to;
             int cam;
-            if (m_searching || m_db == null || !DateTime.TryParse(m_from.Text, out from) || !DateTime.TryParse(m_to.Text, out to)
+            if (m_searching || (m_db == null) || !DateTime.TryParse(m_from.Text, out from) || !DateTime.TryParse(m_to.Text, out to)
                 || !int.TryParse(m_cam.Text, out cam))
             {
                 return;
@@ -88,7 +100,7 @@ namespace ASM970.control.GUI.SPanel
             }
             else if (isOpelog)
             {
-                ThreadPool.QueueUserWorkItem(_ => Done(m_or.SetResult, ReadOpeLog(from, to)));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(OpeLogSearch), new DateTime[] { from, to });
             }
             else
             {
@@ -96,13 +108,47 @@ namespace ASM970.control.GUI.SPanel
             }
         }
 
+        private void m_db_onAlmDataReturn(int result, ArrayList ret, int mode, string host)
+        {
+            Done(m_ar, ret);
+        }
+
+        private void m_db_onRecordDataReturn(int result, ArrayList ret, int mode, string host)
+        {
+            Done(m_sr, ret);
+        }
+
+        // Worker: the op-log search ends, with no rows, whatever the reading throws.
+        private void OpeLogSearch(object range)
+        {
+            ArrayList ret = new ArrayList();
+            try
+            {
+                ret = ReadOpeLog(((DateTime[])range)[0], ((DateTime[])range)[1]);
+            }
+            catch (Exception)
+            {
+                ret.Clear();
+            }
+            Done(m_or, ret);
+        }
+
         // Lines of the op-log files OPE_yyyyMMdd.csv whose date and time fall within from..to.
         private static ArrayList ReadOpeLog(DateTime from, DateTime to)
         {
             ArrayList ret = new ArrayList();
-            for (DateTime day = from.Date; day <= to.Date; day = day.AddDays(1))
+            string folder = clsCtrlOpeLog.GetOpeLogFolderPath();
+            string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder, "OPE_*.csv") : new string[0];
+            Array.Sort(files);
+            // only the files there are, of the days from..to (any range, up to 9999/12/31)
+            foreach (string file in files)
             {
-                string file = clsCtrlOpeLog.GetOpeLogFilePath(day);
+                DateTime day;
+                if (!DateTime.TryParseExact(Path.GetFileNameWithoutExtension(file).Substring(4), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out day)
+                    || (day < from.Date) || (day > to.Date))
+                {
+                    continue;
+                }
                 try
                 {
                     using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.UTF8))
@@ -112,8 +158,8 @@ namespace ASM970.control.GUI.SPanel
                         {
                             string[] f = line.Split(',');
                             DateTime t;
-                            if (f.Length > 1 && DateTime.TryParseExact(f[0] + " " + f[1], Pattern, CultureInfo.InvariantCulture, DateTimeStyles.None, out t)
-                                && t >= from && t <= to)
+                            if ((f.Length > 1) && DateTime.TryParseExact(f[0] + " " + f[1], Pattern, CultureInfo.InvariantCulture, DateTimeStyles.None, out t)
+                                && (t >= from) && (t <= to))
                             {
                                 ret.Add(line);
                             }
@@ -122,18 +168,18 @@ namespace ASM970.control.GUI.SPanel
                 }
                 catch (IOException)
                 {
-                    // No log that day, or unreadable: skipped.
+                    // in use or unreadable: skipped
                 }
             }
             return ret;
         }
 
-        private void Done(Action<ArrayList> show, ArrayList ret)
+        private void Done(UCResultPanel panel, ArrayList ret)
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                show(ret);
                 m_searching = false;
+                panel.SetResult(ret);
             }));
         }
     }
