@@ -9,14 +9,13 @@ namespace ASC970ServerInfo
         private const string Key = "SOFTWARE\\Lorvolin\\ASM970\\Server";
 
         /// <summary>ServerList in its order, then the last used server when it is not listed.</summary>
-        public List<string> Servers { get; private set; }
+        public readonly List<string> Servers = new List<string>();
         /// <summary>The server of the last sign-in, "" when none.</summary>
-        public string LastServer { get; private set; }
+        public readonly string LastServer;
 
         public ClsAsc970ServerList()
         {
             ClsRegAccess reg = new ClsRegAccess();
-            Servers = new List<string>();
             foreach (string s in reg.getRegString(Key, "ServerList", "").Split(','))
             {
                 if (s.Trim().Length > 0 && !Servers.Contains(s.Trim()))

@@ -30,7 +30,8 @@ namespace ASM970.Lib.EventAPI.Client.Live
                 return;
             }
             m_run = true;
-            m_thread = new Thread(Run) { IsBackground = true };
+            m_thread = new Thread(new ThreadStart(Run));
+            m_thread.IsBackground = true;
             m_thread.Start();
         }
 

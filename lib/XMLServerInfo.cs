@@ -15,34 +15,15 @@ namespace ASM970.Lib.XML
         private string m_text;
         private XElement m_controller;
 
-        public string AutoLoginID { get; private set; }
-        public string AutoLoginPass { get; private set; }
-        public string OperatorID { get; private set; }
-        public string OperatorName { get; private set; }
-        public string ControllerName { get; private set; }
-        public string MainIPA { get; private set; }
-        public string BackUpIPA { get; private set; }
-        public int ControllerID { get; private set; }
-        public int UnitID { get; private set; }
-        public int HealthCheckInterval { get; private set; }
-        public bool IsASM970Setup { get; private set; }
-        public bool IsALMArmDis { get; private set; }
-        public bool IsALMArmDisAll { get; private set; }
-        public bool GlobalCamNumbering { get; private set; }
-        public bool IsFireAlarmControl { get; private set; }
-        public bool IsFaceMatchingControl { get; private set; }
-        public bool isGlobal { get; private set; }
-        public bool Download { get; private set; }
-        public int getMonitorState { get; private set; }
-        public string[] portNoOnXML { get; private set; }
-        public string DBConnection { get; private set; }
-        public string FaceServerUrl { get; private set; }
-        public string FireReportUrl { get; private set; }
-        public XElement Map { get; private set; }
-        public XElement Alarm { get; private set; }
+        // Read by the callers; filled by Load.
+        public string AutoLoginID, AutoLoginPass, OperatorID, OperatorName, ControllerName, MainIPA, BackUpIPA;
+        public int ControllerID, UnitID, HealthCheckInterval, getMonitorState;
+        public bool IsASM970Setup, IsALMArmDis, IsALMArmDisAll, GlobalCamNumbering, IsFireAlarmControl, IsFaceMatchingControl, isGlobal, Download;
+        public string[] portNoOnXML;
+        public string DBConnection, FaceServerUrl, FireReportUrl;
+        public XElement Map, Alarm;
         // Set by the program once signed in: the settings are then re-read every minute (and copied).
-        public bool DBChecker { get; set; }
-        public bool DBCheckerLocal { get; set; }
+        public bool DBChecker, DBCheckerLocal;
 
         public XMLServerInfo(string serverAddress, string localAddress, int userId, int passWd)
         {

@@ -160,14 +160,17 @@ namespace ASM970.control.GUI.MainWindow
             base.OnClosed(e);
         }
 
+        #region 初期設定
         private void XMLServerSetup()
         {
+            this.OutputLog.OutputLog("[CALL]XMLServerSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             RemoteIPAddress = linw.SelectedAsc970ServerList;
             m_XMLs = new XMLServerInfo(RemoteIPAddress, m_mpu.IPLocalAddress, UserID, PassWD);
         }
 
         private void GetRegData()
         {
+            this.OutputLog.OutputLog("[CALL]GetRegData", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             ClsRegAccess r = new ClsRegAccess();
             string key = "SOFTWARE\\Lorvolin\\ASM970\\System";
             m_ASM970SysData.Monitor = r.getRegData(key, "Monitor", 0, 0, 4);
@@ -185,6 +188,7 @@ namespace ASM970.control.GUI.MainWindow
         /// </summary>
         private void cs_Setup()
         {
+            this.OutputLog.OutputLog("[CALL]cs_Setup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             cc = new ClsClient[CCNumber];
             if (System.Runtime.Remoting.Channels.ChannelServices.GetChannel("ipc client") == null)
             {
@@ -194,6 +198,7 @@ namespace ASM970.control.GUI.MainWindow
 
         private void opeSetIPAReg()
         {
+            this.OutputLog.OutputLog("[CALL]opeSetIPAReg", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             ClsRegAccess r = new ClsRegAccess();
             r.setRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "MainIPA", m_XMLs.MainIPA);
             r.setRegData("SOFTWARE\\Lorvolin\\ASM970\\Server", "BackUpIPA", m_XMLs.BackUpIPA);
@@ -201,6 +206,7 @@ namespace ASM970.control.GUI.MainWindow
 
         private void Cu950Setup()
         {
+            this.OutputLog.OutputLog("[CALL]Cu950Setup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             ClsRegAccess r = new ClsRegAccess();
             if (r.getRegData("SOFTWARE\\Lorvolin\\ASM970\\CU950", "Use", 0, 0, 1) == 1)
             {
@@ -210,22 +216,26 @@ namespace ASM970.control.GUI.MainWindow
 
         private void MapPanelXMLSetup()
         {
+            this.OutputLog.OutputLog("[CALL]MapPanelXMLSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             Mpanel.SetupMap(m_XMLs.Map);
         }
 
         private void LeftPanelSetup()
         {
+            this.OutputLog.OutputLog("[CALL]LeftPanelSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             Lpanel.SetInfo(m_XMLs.OperatorName, m_XMLs.ControllerName);
         }
 
         private void RightPanelSetup()
         {
+            this.OutputLog.OutputLog("[CALL]RightPanelSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             // The alarms of an earlier sign-in go; AlarmCheck asks the MPU for the active ones.
             Rpanel.Clear();
         }
 
         private void PBPanelNormalSetup()
         {
+            this.OutputLog.OutputLog("[CALL]PBPanelNormalSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             m_PostgreAcc.ConnectionString = m_XMLs.DBConnection;
             // Starting the clock puts both timelines on now before their data is asked for.
             Ppanel.opeTLClock(true);
@@ -235,20 +245,29 @@ namespace ASM970.control.GUI.MainWindow
 
         private void SetupWindowSetup()
         {
+            this.OutputLog.OutputLog("[CALL]SetupWindowSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             if (stWindow == null)
             {
                 stWindow = new SetupWindow();
-                stWindow.onSetupEnd += (s, e) => FM_SetRegData(true);
+                stWindow.onSetupEnd += new EventHandler(stWindow_onSetupEnd);
             }
+        }
+
+        void stWindow_onSetupEnd(object sender, EventArgs e)
+        {
+            this.OutputLog.OutputLog("[EVENT]stWindow_onSetupEnd", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
+            FM_SetRegData(true);
         }
 
         private void SPanelSetup()
         {
+            this.OutputLog.OutputLog("[CALL]SPanelSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             Spanel.Setup(m_XMLs.DBConnection, ARpanel, ORpanel, SRpanel);
         }
 
         private void SRPanelSetup()
         {
+            this.OutputLog.OutputLog("[CALL]SRPanelSetup", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             SRpanel.VisibleChangeResultWindow(false);
             ARpanel.VisibleChangeResultWindow(false);
             ORpanel.VisibleChangeResultWindow(false);
@@ -256,8 +275,10 @@ namespace ASM970.control.GUI.MainWindow
 
         private void setupExternalApplication()
         {
+            this.OutputLog.OutputLog("[CALL]setupExternalApplication", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             m_externalAppPath = new ClsRegAccess().getRegString("SOFTWARE\\Lorvolin\\ASM970\\ExternalApp", "Path", string.Empty);
         }
+        #endregion 初期設定
 
 
         #region ログイン
@@ -1243,13 +1264,26 @@ namespace ASM970.control.GUI.MainWindow
             this.OutputLog.OutputLog("[CALL]ShowCTMode [" + mode.ToString() + "]", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             switch (mode)
             {
-                case 0: m_viewMode = VIEWMODE.CONTROLLER_PLAYBACK; break;
-                case 1: m_viewMode = VIEWMODE.CONTROLLER; break;
-                case 2: m_viewMode = VIEWMODE.CONTROLLER_MAP; break;
-                case 3: m_viewMode = VIEWMODE.PLAYBACK; break;
-                case 4: m_viewMode = (m_viewMode == VIEWMODE.CONTROLLER) ? VIEWMODE.CONTROLLER_SEARCH_MAP : VIEWMODE.SEARCH_MAP; break;
-                case 6: m_viewMode = VIEWMODE.PARTS; break;
-                default: return;
+                case 0:
+                    m_viewMode = VIEWMODE.CONTROLLER_PLAYBACK;
+                    break;
+                case 1:
+                    m_viewMode = VIEWMODE.CONTROLLER;
+                    break;
+                case 2:
+                    m_viewMode = VIEWMODE.CONTROLLER_MAP;
+                    break;
+                case 3:
+                    m_viewMode = VIEWMODE.PLAYBACK;
+                    break;
+                case 4:
+                    m_viewMode = (m_viewMode == VIEWMODE.CONTROLLER) ? VIEWMODE.CONTROLLER_SEARCH_MAP : VIEWMODE.SEARCH_MAP;
+                    break;
+                case 6:
+                    m_viewMode = VIEWMODE.PARTS;
+                    break;
+                default:
+                    return;
             }
             bool search = (m_viewMode == VIEWMODE.SEARCH_MAP) || (m_viewMode == VIEWMODE.CONTROLLER_SEARCH_MAP);
             bool parts = (m_viewMode == VIEWMODE.PARTS);
@@ -1273,11 +1307,13 @@ namespace ASM970.control.GUI.MainWindow
 
         private int getUnderPanelOpenMode()
         {
+            this.OutputLog.OutputLog("[CALL]getUnderPanelOpenMode", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             return (int)m_viewMode;
         }
 
         private void ChangeFullScreen()
         {
+            this.OutputLog.OutputLog("[CALL]ChangeFullScreen", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             if (this.WindowStyle == WindowStyle.None)
             {
                 this.WindowStyle = WindowStyle.SingleBorderWindow;
@@ -1292,21 +1328,25 @@ namespace ASM970.control.GUI.MainWindow
 
         private void MsgDisplay(string msg)
         {
+            this.OutputLog.OutputLog("[CALL]MsgDisplay", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             MsgPanel.MessageDisplay(msg);
         }
 
         private void ShowDialogMSG(iconSelect icon, string caption, string button1, string button2, string msg)
         {
+            this.OutputLog.OutputLog("[CALL]ShowDialogMSG", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             new msgDialog(icon, caption, button1, button2, msg).ShowDialog();
         }
 
         private void ShowMSG(iconSelect icon, string caption, string button1, string button2, string msg)
         {
+            this.OutputLog.OutputLog("[CALL]ShowMSG", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             new msgDialog(icon, caption, button1, button2, msg).Show();
         }
 
         private void opePBShow()
         {
+            this.OutputLog.OutputLog("[CALL]opePBShow", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             ShowCTMode(3);
         }
 
@@ -1324,12 +1364,14 @@ namespace ASM970.control.GUI.MainWindow
 
         private void Ppanel_onTLGetTime(int tl)
         {
+            this.OutputLog.OutputLog("[CALL]Ppanel_onTLGetTime", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             m_PostgreAcc.GetAlarmData(Ppanel.TLCamera(tl), Ppanel.TLStart(tl), Ppanel.TLEnd(tl), tl);
             m_PostgreAcc.GetRecordData(Ppanel.TLCamera(tl), Ppanel.TLStart(tl), Ppanel.TLEnd(tl), tl);
         }
 
         private void opeSetDataFaceMatchingDisp()
         {
+            this.OutputLog.OutputLog("[CALL]opeSetDataFaceMatchingDisp", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             int top, left, width, height, max;
             if (m_frmFm.GetDispData(out top, out left, out width, out height, out max))
             {
@@ -1365,6 +1407,7 @@ namespace ASM970.control.GUI.MainWindow
         #region スレッド
         void controlUITimer_Tick(object sender, EventArgs e)
         {
+            this.OutputLog.OutputLog("[EVENT]controlUITimer_Tick", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             // 起動直後に一度だけ前面に出す
             controlUITimer.Stop();
             this.Activate();
@@ -1374,6 +1417,7 @@ namespace ASM970.control.GUI.MainWindow
 
         void HealthCheckThread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            this.OutputLog.OutputLog("[EVENT]HealthCheckThread_DoWork", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             while (_fConnectMPU)
             {
                 bool ok = m_XMLs.HealthCheck();
@@ -1385,6 +1429,7 @@ namespace ASM970.control.GUI.MainWindow
 
         void ASC970CheckThread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            this.OutputLog.OutputLog("[EVENT]ASC970CheckThread_DoWork", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             while (_fConnectMPU && m_XMLs.DBChecker)
             {
                 System.Threading.Thread.Sleep(60000);
@@ -1431,13 +1476,14 @@ namespace ASM970.control.GUI.MainWindow
 
         private void StartProcess(string path, string arguments)
         {
+            this.OutputLog.OutputLog("[CALL]StartProcess", ASM970.Lib.WriteLog.LogLevel.VERBOSE);
             if (System.IO.File.Exists(path))
             {
                 Process.Start(path, arguments);
             }
             else
             {
-                MsgDisplay("[ERROR] Not found: " + path);
+                MsgDisplay(string.Format(Properties.Resources.msgFileNotFound, path));
             }
         }
 

@@ -17,12 +17,15 @@ namespace ASM970.Lib.ClsWindows
             SizeToContent = SizeToContent.WidthAndHeight;
             WindowStyle = WindowStyle.ToolWindow;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            Loaded += OnLoaded;
+            Loaded += new RoutedEventHandler(OnLoaded);
         }
 
         private async void OnLoaded(object sender, RoutedEventArgs e)
         {
-            Content = new TextBlock { Text = msg1, Margin = new Thickness(20) };
+            TextBlock text = new TextBlock();
+            text.Text = msg1;
+            text.Margin = new Thickness(20);
+            Content = text;
             try
             {
                 isEnd = await Task.Run(() => loginXML.Load());

@@ -31,24 +31,43 @@ namespace ASM970.Lib.ClsWindows
             ClsRegAccess reg = new ClsRegAccess();
             cmb_local_ip.Items.Clear();
             foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+            {
                 foreach (UnicastIPAddressInformation a in ni.GetIPProperties().UnicastAddresses)
+                {
                     if (a.Address.AddressFamily == AddressFamily.InterNetwork)
+                    {
                         cmb_local_ip.Items.Add(a.Address.ToString());
+                    }
+                }
+            }
             cmb_local_ip.SelectedItem = reg.getRegString(Key, "LocalIPA", "");
-            if (cmb_local_ip.SelectedIndex < 0 && cmb_local_ip.Items.Count > 0) cmb_local_ip.SelectedIndex = 0;
+            if ((cmb_local_ip.SelectedIndex < 0) && (cmb_local_ip.Items.Count > 0))
+            {
+                cmb_local_ip.SelectedIndex = 0;
+            }
             cmb_server.Items.Clear();
             ClsAsc970ServerList list = new ClsAsc970ServerList();
-            foreach (string s in list.Servers) cmb_server.Items.Add(s);
-            MainHostAddr = list.Servers.Count > 0 ? list.Servers[0] : "";
-            cmb_server.Text = list.LastServer != "" ? list.LastServer : MainHostAddr;
+            foreach (string s in list.Servers)
+            {
+                cmb_server.Items.Add(s);
+            }
+            MainHostAddr = (list.Servers.Count > 0) ? list.Servers[0] : "";
+            cmb_server.Text = (list.LastServer != "") ? list.LastServer : MainHostAddr;
         }
 
         private void OnShown(object sender, System.EventArgs e)
         {
-            if (!AutoLogon) return;
+            if (!AutoLogon)
+            {
+                return;
+            }
             ClsRegAccess reg = new ClsRegAccess();
-            string id = reg.GetRegLogonData(Key, "UserID"), pw = reg.GetRegLogonData(Key, "UserPW");
-            if (id == "" || pw == "") return;
+            string id = reg.GetRegLogonData(Key, "UserID");
+            string pw = reg.GetRegLogonData(Key, "UserPW");
+            if ((id == "") || (pw == ""))
+            {
+                return;
+            }
             txt_user.Text = id;
             txt_pass.Password = pw;
             OnOK(this, null);
@@ -58,7 +77,7 @@ namespace ASM970.Lib.ClsWindows
         {
             if (!int.TryParse(txt_user.Text, out UserID) || !int.TryParse(txt_pass.Password, out PassWD))
             {
-                new msgDialog(iconSelect.Error, Title, "OK", null, "Enter the user ID and password as numbers.").ShowDialog();
+                new msgDialog(iconSelect.Error, Title, "OK", null, ASM970.control.GUI.MainWindow.Properties.Resources.msgLoginNumber).ShowDialog();
                 return;
             }
             SelectedAsc970ServerList = cmb_server.Text.Trim();
@@ -77,7 +96,10 @@ namespace ASM970.Lib.ClsWindows
         // While closing is not allowed, the close box acts as Cancel.
         private void OnClosing(object sender, CancelEventArgs e)
         {
-            if (isCanClose) return;
+            if (isCanClose)
+            {
+                return;
+            }
             e.Cancel = true;
             OnCancel(this, null);
         }

@@ -23,6 +23,7 @@ namespace ASM970.control.GUI.IPanel
 
         private readonly WrapPanel m_bar = new WrapPanel();
         private readonly TextBlock m_status = new TextBlock { Margin = new Thickness(8, 4, 8, 4) };
+        private readonly CheckBox m_operator = new CheckBox { Content = "Operator enable", IsChecked = true, Margin = new Thickness(8, 4, 8, 4) };
         private readonly TextBox m_camera;
         private readonly Button m_fire, m_face;
         private bool m_global;
@@ -44,24 +45,11 @@ namespace ASM970.control.GUI.IPanel
             Btn("Logout", () => onLogoutClick);
             DispFireAlarmButton(false);
             DispFaceMatchingButton(false);
-            Box("Monitor", n =>
-            {
-                if (n <= short.MaxValue && onMoniSelect != null)
-                {
-                    onMoniSelect(this, 0, (short)n);
-                }
-            });
-            m_camera = Box("Camera", n => Split(onCameraSelect, n));
-            Box("Recorder", n => Split(onRecSelect, n));
-            CheckBox op = new CheckBox { Content = "Operator enable", IsChecked = true, Margin = new Thickness(8, 4, 8, 4) };
-            op.Click += (s, e) =>
-            {
-                if (onOperatorEnableChange != null)
-                {
-                    onOperatorEnableChange(this, op.IsChecked == true);
-                }
-            };
-            m_bar.Children.Add(op);
+            Box("Monitor", new Action<int>(MonitorSelect));
+            m_camera = Box("Camera", new Action<int>(CameraSelect));
+            Box("Recorder", new Action<int>(RecorderSelect));
+            m_operator.Click += new RoutedEventHandler(m_operator_Click);
+            m_bar.Children.Add(m_operator);
             m_bar.Children.Add(m_status);
         }
 
@@ -95,36 +83,68 @@ namespace ASM970.control.GUI.IPanel
             m_face.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
         }
 
+        // A button raising the event that ev gives.
         private Button Btn(string text, Func<RoutedEventHandler> ev)
         {
-            Button b = new Button { Content = text, Margin = new Thickness(2), Padding = new Thickness(6, 2, 6, 2) };
-            b.Click += (s, e) =>
-            {
-                RoutedEventHandler h = ev();
-                if (h != null)
-                {
-                    h(this, e);
-                }
-            };
+            Button b = new Button { Content = text, Margin = new Thickness(2), Padding = new Thickness(6, 2, 6, 2), Tag = ev };
+            b.Click += new RoutedEventHandler(Button_Click);
             m_bar.Children.Add(b);
             return b;
         }
 
-        // A number box: Enter with a plain number in it calls select; other text is ignored.
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            RoutedEventHandler h = ((Func<RoutedEventHandler>)((Button)sender).Tag)();
+            if (h != null)
+            {
+                h(this, e);
+            }
+        }
+
+        private void m_operator_Click(object sender, RoutedEventArgs e)
+        {
+            if (onOperatorEnableChange != null)
+            {
+                onOperatorEnableChange(this, m_operator.IsChecked == true);
+            }
+        }
+
+        // A number box: Enter with a plain number in it calls select (its Tag); other text is ignored.
         private TextBox Box(string label, Action<int> select)
         {
-            TextBox t = new TextBox { Width = 70, Margin = new Thickness(2) };
-            t.KeyDown += (s, e) =>
-            {
-                int n;
-                if (e.Key == Key.Enter && int.TryParse(t.Text, NumberStyles.None, CultureInfo.InvariantCulture, out n))
-                {
-                    select(n);
-                }
-            };
+            TextBox t = new TextBox { Width = 70, Margin = new Thickness(2), Tag = select };
+            t.KeyDown += new KeyEventHandler(Box_KeyDown);
             m_bar.Children.Add(new Label { Content = label });
             m_bar.Children.Add(t);
             return t;
+        }
+
+        private void Box_KeyDown(object sender, KeyEventArgs e)
+        {
+            TextBox t = (TextBox)sender;
+            int n;
+            if ((e.Key == Key.Enter) && int.TryParse(t.Text, NumberStyles.None, CultureInfo.InvariantCulture, out n))
+            {
+                ((Action<int>)t.Tag)(n);
+            }
+        }
+
+        private void MonitorSelect(int n)
+        {
+            if ((n <= short.MaxValue) && (onMoniSelect != null))
+            {
+                onMoniSelect(this, 0, (short)n);
+            }
+        }
+
+        private void CameraSelect(int n)
+        {
+            Split(onCameraSelect, n);
+        }
+
+        private void RecorderSelect(int n)
+        {
+            Split(onRecSelect, n);
         }
 
         // Global numbering: unit 0, camera n; else unit n / 100000, camera n % 100000.

@@ -38,22 +38,34 @@ namespace ASM970.control.GUI.PBPanel
             p.Children.Add(m_tl1);
             Content = p;
             MoveToNow();
-            m_clock.Tick += (s, e) =>
-            {
-                MoveToNow();
-                if (m_tick++ % 60 == 0)
-                {
-                    GetTime(0);
-                    GetTime(1);
-                }
-            };
+            m_clock.Tick += new EventHandler(m_clock_Tick);
         }
 
-        public DateTime TLStart(int tl) { return m_start[tl]; }
+        // Each second both timelines follow the clock; each minute their data is asked for.
+        private void m_clock_Tick(object sender, EventArgs e)
+        {
+            MoveToNow();
+            if (m_tick++ % 60 == 0)
+            {
+                GetTime(0);
+                GetTime(1);
+            }
+        }
 
-        public DateTime TLEnd(int tl) { return m_end[tl]; }
+        public DateTime TLStart(int tl)
+        {
+            return m_start[tl];
+        }
 
-        public int TLCamera(int tl) { return m_cam[tl]; }
+        public DateTime TLEnd(int tl)
+        {
+            return m_end[tl];
+        }
+
+        public int TLCamera(int tl)
+        {
+            return m_cam[tl];
+        }
 
         public sbyte getSyncStatus
         {
@@ -64,7 +76,11 @@ namespace ASM970.control.GUI.PBPanel
         public bool IsCompactStyle
         {
             get { return m_compact; }
-            set { m_compact = value; m_tl1.Visibility = value ? Visibility.Collapsed : Visibility.Visible; }
+            set
+            {
+                m_compact = value;
+                m_tl1.Visibility = value ? Visibility.Collapsed : Visibility.Visible;
+            }
         }
 
         public void setAlarmData(int result, ArrayList ret, int mode, string host)

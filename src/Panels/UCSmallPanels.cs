@@ -79,7 +79,11 @@ namespace ASM970.control.GUI.CPanel
         public bool IsCompactStyle
         {
             get { return m_compact; }
-            set { m_compact = value; InvalidateMeasure(); }
+            set
+            {
+                m_compact = value;
+                InvalidateMeasure();
+            }
         }
 
         protected override Size MeasureOverride(Size constraint)

@@ -7,34 +7,48 @@ namespace ASM970.control.GUI.MainWindow.Properties
     {
         private static ResourceManager resourceMan;
 
-        internal static ResourceManager ResourceManager =>
-            resourceMan ?? (resourceMan = new ResourceManager("ASM970.control.GUI.MainWindow.Properties.Resources", typeof(Resources).Assembly));
+        internal static ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                {
+                    resourceMan = new ResourceManager("ASM970.control.GUI.MainWindow.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
 
         // Each property reads the resource of its own name.
-        private static string Get([CallerMemberName] string name = null) => ResourceManager.GetString(name);
+        private static string Get([CallerMemberName] string name = null)
+        {
+            return ResourceManager.GetString(name);
+        }
 
-        internal static string msg5053 => Get();
-        internal static string msg5061 => Get();
-        internal static string msg5062 => Get();
-        internal static string msg5063 => Get();
-        internal static string msg5077 => Get();
-        internal static string msg5077_buttonName1 => Get();
-        internal static string msg5080 => Get();
-        internal static string msg5102 => Get();
-        internal static string msg5104 => Get();
-        internal static string msg5110 => Get();
-        internal static string msg5113 => Get();
-        internal static string msg5118 => Get();
-        internal static string msg5120 => Get();
-        internal static string msg5122 => Get();
-        internal static string msg5123 => Get();
-        internal static string msg5150 => Get();
-        internal static string msg5206 => Get();
-        internal static string msg_5108 => Get();
-        internal static string msgFaceImageError => Get();
-        internal static string msgFaceRegisterError => Get();
-        internal static string msgFaceSearch => Get();
-        internal static string msgFaceSearchError => Get();
-        internal static string msgFaceSelect => Get();
+        internal static string msg5053 { get { return Get(); } }
+        internal static string msg5061 { get { return Get(); } }
+        internal static string msg5062 { get { return Get(); } }
+        internal static string msg5063 { get { return Get(); } }
+        internal static string msg5077 { get { return Get(); } }
+        internal static string msg5077_buttonName1 { get { return Get(); } }
+        internal static string msg5080 { get { return Get(); } }
+        internal static string msg5102 { get { return Get(); } }
+        internal static string msg5104 { get { return Get(); } }
+        internal static string msg5110 { get { return Get(); } }
+        internal static string msg5113 { get { return Get(); } }
+        internal static string msg5118 { get { return Get(); } }
+        internal static string msg5120 { get { return Get(); } }
+        internal static string msg5122 { get { return Get(); } }
+        internal static string msg5123 { get { return Get(); } }
+        internal static string msg5150 { get { return Get(); } }
+        internal static string msg5206 { get { return Get(); } }
+        internal static string msg_5108 { get { return Get(); } }
+        internal static string msgFaceImageError { get { return Get(); } }
+        internal static string msgFaceRegisterError { get { return Get(); } }
+        internal static string msgFaceSearch { get { return Get(); } }
+        internal static string msgFaceSearchError { get { return Get(); } }
+        internal static string msgFaceSelect { get { return Get(); } }
+        internal static string msgFileNotFound { get { return Get(); } }
+        internal static string msgLoginNumber { get { return Get(); } }
     }
 }
