@@ -128,7 +128,7 @@ namespace ASM970.control.GUI.SPanel
             }
             catch (Exception)
             {
-                ret.Clear();
+                // unreadable: no rows
             }
             Done(m_or, ret);
         }
