@@ -17,6 +17,7 @@ namespace ASM970.Lib.OperationLog
         private static Timer m_ftpTimer;
         private static readonly Dictionary<string, DateTime> m_sent = new Dictionary<string, DateTime>();
         private static readonly object m_lock = new object();
+        private const string FilePrefix = "OPE_", FileDay = "yyyyMMdd";
 
         public static void Init(string operatorId, string operatorName, string controllerId, string controllerName, string unitId)
         {
@@ -34,7 +35,28 @@ namespace ASM970.Lib.OperationLog
 
         public static string GetOpeLogFilePath(DateTime day)
         {
-            return Path.Combine(GetOpeLogFolderPath(), "OPE_" + day.ToString("yyyyMMdd") + ".csv");
+            return Path.Combine(GetOpeLogFolderPath(), FilePrefix + day.ToString(FileDay) + ".csv");
+        }
+
+        /// <summary>The op-log files there are of the days from..to (any range, up to 9999/12/31), oldest first.</summary>
+        public static List<string> GetOpeLogFiles(DateTime from, DateTime to)
+        {
+            List<string> ret = new List<string>();
+            string folder = GetOpeLogFolderPath();
+            if (Directory.Exists(folder))
+            {
+                foreach (string file in Directory.GetFiles(folder, FilePrefix + "*.csv"))
+                {
+                    DateTime day;
+                    if (DateTime.TryParseExact(Path.GetFileNameWithoutExtension(file).Substring(FilePrefix.Length), FileDay, CultureInfo.InvariantCulture, DateTimeStyles.None, out day)
+                        && (day >= from.Date) && (day <= to.Date))
+                    {
+                        ret.Add(file);
+                    }
+                }
+            }
+            ret.Sort(StringComparer.Ordinal);
+            return ret;
         }
 
         public static string GetNDConvProcParam()
@@ -70,7 +92,7 @@ namespace ASM970.Lib.OperationLog
                 return;
             }
             ClsFtpTransport ftp = new ClsFtpTransport();
-            foreach (string file in Directory.GetFiles(folder, "OPE_*.csv"))
+            foreach (string file in Directory.GetFiles(folder, FilePrefix + "*.csv"))
             {
                 DateTime stamp = File.GetLastWriteTimeUtc(file);
                 DateTime sent;

@@ -137,18 +137,8 @@ namespace ASM970.control.GUI.SPanel
         private static ArrayList ReadOpeLog(DateTime from, DateTime to)
         {
             ArrayList ret = new ArrayList();
-            string folder = clsCtrlOpeLog.GetOpeLogFolderPath();
-            string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder, "OPE_*.csv") : new string[0];
-            Array.Sort(files);
-            // only the files there are, of the days from..to (any range, up to 9999/12/31)
-            foreach (string file in files)
+            foreach (string file in clsCtrlOpeLog.GetOpeLogFiles(from, to))
             {
-                DateTime day;
-                if (!DateTime.TryParseExact(Path.GetFileNameWithoutExtension(file).Substring(4), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out day)
-                    || (day < from.Date) || (day > to.Date))
-                {
-                    continue;
-                }
                 try
                 {
                     using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.UTF8))

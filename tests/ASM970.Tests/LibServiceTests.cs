@@ -28,6 +28,21 @@ namespace ASM970.Tests
             Assert.Equal(new[] { "7", "Operator 7", "2", "Controller 2", "3", "MonPanel", "OutMonitorSelect", "0", "4" }, f.Skip(2));
             Assert.Equal("\"7:::Operator 7:::2:::Controller 2:::3\"", clsCtrlOpeLog.GetNDConvProcParam());
         }
+
+        [Fact]
+        public void OpeLogFilesOfARangeUpToTheLastDayAreTheDaysWithin()
+        {
+            string folder = clsCtrlOpeLog.GetOpeLogFolderPath();
+            Directory.CreateDirectory(folder);
+            foreach (string day in new[] { "20200101", "20200103", "20200102", "OTHER" })
+            {
+                File.WriteAllText(Path.Combine(folder, "OPE_" + day + ".csv"), "");
+            }
+            var files = clsCtrlOpeLog.GetOpeLogFiles(new DateTime(2020, 1, 2, 12, 0, 0), DateTime.MaxValue).Select(Path.GetFileName).ToList();
+            Assert.Equal(new[] { "OPE_20200102.csv", "OPE_20200103.csv" }, files.Take(2));
+            Assert.DoesNotContain("OPE_20200101.csv", files);
+            Assert.DoesNotContain("OPE_OTHER.csv", files);
+        }
     }
 
     public class ClsLiveEventClientTests
