@@ -341,19 +341,19 @@ namespace ASM970.control.GUI.MainWindow
                 // When the face panel is embedded rather than in its own window, it shares the
                 // display area with the fire alarm view. It is closed before mode 6 is shown for
                 // the fire alarm view.
-                if (m_blnFaceWindow != true)
+                if (m_blnFaceWindow != true && m_frmFm != null)
                 {
                     m_frmFm.Close();
                 }
                 // The main window's state and width are passed to the viewer when it is shown.
-                // Exceptions while showing are swallowed.
+                // Exceptions while showing are logged.
                 falm.Show(this.WindowState == WindowState.Normal, (int)this.ActualWidth);
                 this.ShowCTMode(6);
                 falm.DisplayWindow(true);
             }
-            catch
+            catch (Exception e)
             {
-
+                OutputLog.OutputLog("[ERROR]FR_Show " + e.Message, LogLevel.ERROR);
             }
         }
         #endregion
@@ -687,9 +687,9 @@ namespace ASM970.control.GUI.MainWindow
                     this.ShowCTMode(6);
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                OutputLog.OutputLog("[ERROR]FM_Show " + e.Message, LogLevel.ERROR);
             }
         }
 
@@ -714,9 +714,9 @@ namespace ASM970.control.GUI.MainWindow
                     this.ShowCTMode(6);
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                OutputLog.OutputLog("[ERROR]FM_ShowByAlarm " + e.Message, LogLevel.ERROR);
             }
         }
 
@@ -998,15 +998,15 @@ namespace ASM970.control.GUI.MainWindow
                 "PlaybackPreTime", 5, 0, 30);
             try
             {
-                // The lead time from the registry is subtracted. If that throws, a fixed 5 seconds
-                // is subtracted instead.
+                // The lead time from the registry is subtracted. If that throws, playback starts
+                // at the alarm time itself.
                 lSelPly.playTime = tm.AddSeconds(-preSec);
             }
             catch (Exception er)
             {
                 Trace.WriteLine(
                     "ASM970.control.GUI.MainWindow.Window1.FM_CameraPlayback [" + er.ToString() + "]");
-                lSelPly.playTime = tm.AddSeconds(-5);
+                lSelPly.playTime = tm;
             }
             lSelPly.SelectMode = 1;
 
