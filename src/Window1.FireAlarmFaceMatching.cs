@@ -113,7 +113,7 @@ namespace ASM970.control.GUI.MainWindow
             // playback.
             if (Rpanel.selectedAlmID() != 0)
             {
-                ((SX850Lib.ICOSX850Disp3)m_mpu).AlarmControl((short)4);
+                ((SX850Lib.ICOSX850Disp3)m_mpu).AlarmControl(4);
             }
 
             if (flgErrorState == true)
@@ -167,12 +167,12 @@ namespace ASM970.control.GUI.MainWindow
                 m_DVRSelectFor = 2;
                 if (m_XMLs.isGlobal == true)
                 {
-                    ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, 0, camId);
+                    m_mpu.CameraSelect(0, 0, camId);
                     OutputLog.OutputLog("[MPU-CALL]CameraSelect UnitID[00] CameraID [" + camId.ToString("D5") + "]", LogLevel.DEBUG);
                 }
                 else
                 {
-                    ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, (short)unitId, camId % 100000);
+                    m_mpu.CameraSelect(0, (short)unitId, camId % 100000);
                     // This log line prints S_UnitID, not the unitId that was passed to
                     // CameraSelect.
                     OutputLog.OutputLog("[MPU-CALL]CameraSelect UnitID[" + S_UnitID.ToString("D2") + "] CameraID [" + (camId % 100000).ToString("D5") + "]", LogLevel.DEBUG);
@@ -211,7 +211,7 @@ namespace ASM970.control.GUI.MainWindow
                 Int32 nowCameraID = camId % 100000;
                 Int16 nowUnitID = (Int16)(camId / 100000);
 
-                ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, nowUnitID, nowCameraID);
+                m_mpu.CameraSelect(0, nowUnitID, nowCameraID);
                 OutputLog.OutputLog("[EVENT]FR_CameraSelect, [UnitID:" + nowUnitID.ToString() + "][CameraID:" + nowCameraID.ToString() + "]", LogLevel.DEBUG);
                 // The map is updated with the split camera number. The whole id is used only in
                 // global mode.
@@ -220,7 +220,7 @@ namespace ASM970.control.GUI.MainWindow
             else
             {
                 Int32 nowCameraID = camId;
-                ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, 0, nowCameraID);
+                m_mpu.CameraSelect(0, 0, nowCameraID);
                 OutputLog.OutputLog("[CALL]CameraSelect, [UnitID:0][CameraID:" + nowCameraID.ToString("D7") + "]", LogLevel.DEBUG);
                 MapSelectByCamID(0, nowCameraID);
             }
@@ -970,7 +970,7 @@ namespace ASM970.control.GUI.MainWindow
 
             if(Rpanel.selectedAlmID() != 0)
             {
-                ((SX850Lib.ICOSX850Disp3)m_mpu).AlarmControl((short)4);
+                ((SX850Lib.ICOSX850Disp3)m_mpu).AlarmControl(4);
             }
 
             if(flgErrorState == true)
@@ -1020,12 +1020,12 @@ namespace ASM970.control.GUI.MainWindow
                 m_DVRSelectFor = 2;
                 if (m_XMLs.isGlobal == true)
                 {
-                    ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, 0, camId);
+                    m_mpu.CameraSelect(0, 0, camId);
                     OutputLog.OutputLog("[MPU-CALL]CameraSelect UnitID[00] CameraID [" + camId.ToString("D5") + "]", LogLevel.DEBUG);
                 }
                 else
                 {
-                    ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, (short)unitId, camId % 100000);
+                    m_mpu.CameraSelect(0, (short)unitId, camId % 100000);
                     OutputLog.OutputLog("[MPU-CALL]CameraSelect UnitID[" + S_UnitID.ToString("D2") + "] CameraID [" + (camId % 100000).ToString("D5") + "]", LogLevel.DEBUG);
                 }
             }
@@ -1058,14 +1058,14 @@ namespace ASM970.control.GUI.MainWindow
                 Int32 nowCameraID = camId % 100000;
                 Int16 nowUnitID = (Int16)(camId / 100000);
 
-                ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, nowUnitID, nowCameraID);
+                m_mpu.CameraSelect(0, nowUnitID, nowCameraID);
                 OutputLog.OutputLog("[EVENT]FR_CameraSelect, [UnitID:" + nowUnitID.ToString() + "][CameraID:" + nowCameraID.ToString() + "]", LogLevel.DEBUG);
                 MapSelectByCamID(nowUnitID, nowCameraID);
             }
             else
             {
                 Int32 nowCameraID = camId;
-                ((SX850Lib.ICOSX850Disp3)m_mpu).CameraSelect(0, 0, nowCameraID);
+                m_mpu.CameraSelect(0, 0, nowCameraID);
                 OutputLog.OutputLog("[CALL]CameraSelect, [UnitID:0][CameraID:" + nowCameraID.ToString("D7") + "]", LogLevel.DEBUG);
                 MapSelectByCamID(0, nowCameraID);
             }

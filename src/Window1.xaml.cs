@@ -387,13 +387,12 @@ namespace ASM970.control.GUI.MainWindow
                         // Open mode 1 starts minimized and 2 starts full screen; any other value
                         // leaves the window in its normal state.
                         int StartMode = m_XMLs.getOpenMode(3);
-                        Window win = this;
                         // The window is shown before its state is changed so that minimizing or
                         // going full screen applies to a visible window.
-                        win.Show();
+                        this.Show();
                         if ((StartMode == 1) || (u == 1))
                         {
-                            win.WindowState = WindowState.Minimized;
+                            this.WindowState = WindowState.Minimized;
                         }
                         else if (StartMode == 2)
                         {
