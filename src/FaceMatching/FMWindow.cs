@@ -45,12 +45,12 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
     // The face matching view in a window of its own; members go to the hosted control.
     public class FMWindow : Window, IFaceMatchingForm
     {
-        private UCFaceMatchingBase m_c;
+        private UCFaceMatchingBase m_content;
         private bool m_disposed;
 
         public FMWindow(UCFaceMatchingBase content)
         {
-            m_c = content;
+            m_content = content;
             Content = content;
             Title = "Face matching";
             MinWidth = 640;
@@ -63,90 +63,90 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
 
         public event VideoControlEventHandler VideoControl
         {
-            add { m_c.VideoControl += value; }
-            remove { m_c.VideoControl -= value; }
+            add { m_content.VideoControl += value; }
+            remove { m_content.VideoControl -= value; }
         }
 
         public event EventHandler<UCFaceMatchingBase.AlarmNoticeEventArgs> FaceMatchingAlarmEvent
         {
-            add { m_c.FaceMatchingAlarmEvent += value; }
-            remove { m_c.FaceMatchingAlarmEvent -= value; }
+            add { m_content.FaceMatchingAlarmEvent += value; }
+            remove { m_content.FaceMatchingAlarmEvent -= value; }
         }
 
         public event EventHandler onMsgDisplay
         {
-            add { m_c.onMsgDisplay += value; }
-            remove { m_c.onMsgDisplay -= value; }
+            add { m_content.onMsgDisplay += value; }
+            remove { m_content.onMsgDisplay -= value; }
         }
 
         public event EventHandler onOpeLogWrite
         {
-            add { m_c.onOpeLogWrite += value; }
-            remove { m_c.onOpeLogWrite -= value; }
+            add { m_content.onOpeLogWrite += value; }
+            remove { m_content.onOpeLogWrite -= value; }
         }
 
         public bool ConfirmAlmDel
         {
-            get { return m_c.ConfirmAlmDel; }
-            set { m_c.ConfirmAlmDel = value; }
+            get { return m_content.ConfirmAlmDel; }
+            set { m_content.ConfirmAlmDel = value; }
         }
 
         public bool IsAlarmDeletePerfectry
         {
-            set { m_c.IsAlarmDeletePerfectry = value; }
+            set { m_content.IsAlarmDeletePerfectry = value; }
         }
 
         public bool AlarmAutoChange
         {
-            get { return m_c.AlarmAutoChange; }
-            set { m_c.AlarmAutoChange = value; }
+            get { return m_content.AlarmAutoChange; }
+            set { m_content.AlarmAutoChange = value; }
         }
 
         public bool SimilarityVisibled
         {
-            set { m_c.SimilarityVisibled = value; }
+            set { m_content.SimilarityVisibled = value; }
         }
 
         public bool ReportPageVisibled
         {
-            set { m_c.ReportPageVisibled = value; }
+            set { m_content.ReportPageVisibled = value; }
         }
 
         public int StartPage
         {
-            set { m_c.StartPage = value; }
+            set { m_content.StartPage = value; }
         }
 
         public bool GetLatestAlarm
         {
-            set { m_c.GetLatestAlarm = value; }
+            set { m_content.GetLatestAlarm = value; }
         }
 
         public bool IsSearchTheadStarting
         {
-            get { return m_c.IsSearchTheadStarting; }
+            get { return m_content.IsSearchTheadStarting; }
         }
 
         public XMLServerInfo XMLSververInfo
         {
-            set { m_c.XMLSververInfo = value; }
+            set { m_content.XMLSververInfo = value; }
         }
 
         public void Show(bool isNormal, int mainWidth)
         {
-            m_c.Show(isNormal, mainWidth);
+            m_content.Show(isNormal, mainWidth);
             Front();
         }
 
         public void ShowByAlarm(bool isNormal, int mainWidth)
         {
-            m_c.ShowByAlarm(isNormal, mainWidth);
+            m_content.ShowByAlarm(isNormal, mainWidth);
             Front();
         }
 
         public void ShowByAlarmListClick(bool isNormal, int mainWidth)
         {
-            m_c.ShowByAlarmListClick(isNormal, mainWidth);
+            m_content.ShowByAlarmListClick(isNormal, mainWidth);
             Front();
         }
 
@@ -158,37 +158,37 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
 
         public void SetCulture(int language)
         {
-            m_c.SetCulture(language);
+            m_content.SetCulture(language);
         }
 
         public void SetDayFormat(int dayFormat, int timeFormat)
         {
-            m_c.SetDayFormat(dayFormat, timeFormat);
+            m_content.SetDayFormat(dayFormat, timeFormat);
         }
 
         public void SetupDataFromXML()
         {
-            m_c.SetupDataFromXML();
+            m_content.SetupDataFromXML();
         }
 
         public void SetFaceData(Dictionary<string, int> data)
         {
-            m_c.SetFaceData(data);
+            m_content.SetFaceData(data);
         }
 
         public void ThisFaceTo1Click(object sender, TimelineIconContextMenuEventArgs e)
         {
-            m_c.ThisFaceTo1Click(sender, e);
+            m_content.ThisFaceTo1Click(sender, e);
         }
 
         public void ThisFaceTo2Click(object sender, TimelineIconContextMenuEventArgs e)
         {
-            m_c.ThisFaceTo2Click(sender, e);
+            m_content.ThisFaceTo2Click(sender, e);
         }
 
         public void SetKnowWhoImage(BitmapImage image, int opeNo)
         {
-            m_c.SetKnowWhoImage(image, opeNo);
+            m_content.SetKnowWhoImage(image, opeNo);
         }
 
         public bool GetDispData(out int top, out int left, out int width, out int height, out int maximize)
@@ -224,7 +224,7 @@ namespace ASM970.control.GUI.FMPanel.FaceMatching
         public void Dispose()
         {
             m_disposed = true;
-            m_c.Dispose();
+            m_content.Dispose();
             Content = null;
         }
     }
